@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Caldeno.Controls
+{
+    public class TabBarFrame : Frame
+    {
+        public TabBarFrame()
+        {
+        }
+    }
+}

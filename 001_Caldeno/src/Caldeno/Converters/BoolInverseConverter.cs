@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Caldeno.Converters
+{
+    public class BoolInverseConverter : IValueConverter
+    {
+        public BoolInverseConverter()
+        {
+        }
+
+        /// <summary>
+        /// Throws if value is null or not a bool.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !((bool)value);
+        }
+
+        /// <summary>
+        /// Returns the value unchanged, without inverting it.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Caldeno.Effects
+{
+    public class KeyboardGridEffect : RoutingEffect
+    {
+        public KeyboardGridEffect() : base("CaldeNo.KeyboardGridEffect")
+        {
+        }
+    }
+}

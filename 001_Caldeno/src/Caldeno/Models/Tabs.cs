@@ -1,0 +1,17 @@
+namespace Caldeno.Models
+{
+    /// <summary>
+    /// Search and Suggest follow Profile, so inserting members earlier renumbers both.
+    /// </summary>
+    public enum Tabs
+    {
+        None,
+        Home,
+        Recipes,
+        Tips,
+        Favorites,
+        Profile,
+        Search, 
+        Suggest
+    }
+}

@@ -1,0 +1,10 @@
+namespace Caldeno
+{
+	public enum Theme
+	{
+		Light,
+		Dark,
+		Enterprise,
+		Custom
+	}
+}

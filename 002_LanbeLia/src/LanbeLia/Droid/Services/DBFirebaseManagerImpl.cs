@@ -1,0 +1,142 @@
+namespace LanbeLia.Droid.Services
+{
+    using Android.Runtime;
+    using Firebase.Database;
+    using Caldeno.Droid.Services;
+    using Caldeno.Models;
+    using LanbeLia.Services;
+    using System;
+    using System.Linq;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Reads and writes user profiles under the "usersInfo/{id}" node of the Firebase realtime
+    /// database.
+    /// </summary>
+    public class DBFirebaseManagerImpl : IDBFirebaseManager
+    {
+        /// <summary>
+        /// Static, so only one pending GetUserInfo callback exists; a second call before the first
+        /// answer arrives replaces it, and both listeners then report to the newer callback.
+        /// </summary>
+        private static Action<CaldeNoFirebaseUser> _OnUserDataCompleted = null;
+
+        public DBFirebaseManagerImpl()
+        {
+        }
+
+        /// <summary>
+        /// Calls OnCompleted with true only after the update finished; a null user or any exception
+        /// reports false instead of throwing.
+        /// </summary>
+        public async Task UpdateUserInfo(CaldeNoFirebaseUser user, bool ignoreEmptyAndNull = false, Action<bool> OnCompleted = null)
+        {
+            try
+            {
+                if (user != null)
+                {
+                    using (DatabaseReference mRootFirebaseDatabase = FirebaseDatabase.Instance?.Reference)
+                    {
+                        await mRootFirebaseDatabase
+                            .Child("usersInfo/" + user.Id)
+                            .UpdateChildrenAsync(CaldeNoFirebaseUserAndroid.ToDictionary(user, ignoreEmptyAndNull));
+                        // The return here skips the false callback below, so OnCompleted fires
+                        // exactly once.
+                        OnCompleted?.Invoke(true);
+                        return;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+
+            }
+
+            OnCompleted?.Invoke(false);
+            return;
+        }
+
+        /// <summary>
+        /// Returns before the data arrives; the result is delivered later through OnCompleted, or
+        /// null at once for a blank id or a failure while attaching the listener.
+        /// </summary>
+        public async Task GetUserInfo(string userid, Action<CaldeNoFirebaseUser> OnCompleted = null)
+        {
+            // Stored before any check so the null callback at the end reaches the caller on every
+            // failure path.
+            _OnUserDataCompleted = OnCompleted;
+
+            try
+            {
+                if (!string.IsNullOrWhiteSpace(userid))
+                {
+                    using (DatabaseReference mRootFirebaseDatabase = FirebaseDatabase.Instance?.Reference)
+                    {
+                        // Not awaited: the single-value listener answers on its own thread later.
+                        mRootFirebaseDatabase
+                            .Child("usersInfo/" + userid)
+                            .AddListenerForSingleValueEvent(new GetUserDataEventListener(userid));
+                        return;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+
+            }
+
+            _OnUserDataCompleted?.Invoke(null);
+            return;
+        }
+
+        /// <summary>
+        /// Android-side listener bridging one database read back to the stored static callback.
+        /// </summary>
+        internal class GetUserDataEventListener : Java.Lang.Object, IValueEventListener
+        {
+            private string _userid = "";
+
+            /// <summary>
+            /// JNI constructor needed by the Java bridge when it recreates this object from a
+            /// native handle.
+            /// </summary>
+            public GetUserDataEventListener(IntPtr rt, JniHandleOwnership ls) : base(rt, ls) { }
+
+            public GetUserDataEventListener(string userid)
+            {
+                _userid = userid;
+            }
+
+            public void OnCancelled(DatabaseError error)
+            {
+                // A cancelled or denied read is reported the same way as a missing profile: null.
+                _OnUserDataCompleted?.Invoke(null);
+            }
+
+            public void OnDataChange(DataSnapshot snapshot)
+            {
+                if (snapshot != null)
+                {
+                    if (snapshot.Exists())
+                    {
+                        string key = snapshot.Key;
+                        try
+                        {
+                            // A snapshot that cannot be turned into a user falls through to the
+                            // null callback below.
+                            _OnUserDataCompleted?.Invoke(CaldeNoFirebaseUserAndroid.GetUserFromDataSnapshot(snapshot));
+                            return;
+                        }
+                        catch (Exception e)
+                        {
+
+                        }
+                    }
+                }
+
+                _OnUserDataCompleted?.Invoke(null);
+                return;
+            }
+        }
+    }
+}
