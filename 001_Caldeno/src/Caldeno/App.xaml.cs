@@ -22,6 +22,16 @@ namespace Caldeno
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
+        /// <summary>
+        /// Static, so one value is shared app-wide and kept across page changes; every field starts
+        /// at Home, so the first screen shown matches before any selection is made.
+        /// </summary>
+        public static Models.Tabs TabSelected = Models.Tabs.Home;
+        /// <summary>
+        /// Holds the tab selected before TabSelected, also starting at Home.
+        /// </summary>
+        public static Models.Tabs PrevTabSelected = Models.Tabs.Home;
+        public static Models.Menus MenuSelected = Models.Menus.Home;
         public static Page LoadingPage { get; set; }
         public static List<Recipe> Favs { get; set; }
         public static ShellNavigationState PrevNavState { get; set; }

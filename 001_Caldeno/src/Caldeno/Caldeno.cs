@@ -16,6 +16,30 @@ namespace Caldeno
     }
 
     /// <summary>
+    /// Shell of a logged-in member: every section, in the flyout and by route.
+    /// </summary>
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class AppShell : Xamarin.Forms.Shell
+    {
+        public AppShell()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
+    /// Shell of a guest: the sections a guest may open.
+    /// </summary>
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class AppShellGuest : Xamarin.Forms.Shell
+    {
+        public AppShellGuest()
+        {
+            InitializeComponent();
+        }
+    }
+
+    /// <summary>
     /// Glyph code points for the Grial shapes icon font. They render as icons only in a control
     /// whose font is set to that font; in any other font they are private-use characters.
     /// </summary>

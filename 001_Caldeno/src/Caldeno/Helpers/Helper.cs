@@ -17,11 +17,8 @@ namespace Caldeno.Helpers
     /// <summary>
     /// Permission, validation, store loading and geofence message helpers.
     /// </summary>
-    public class Helper
+    public static class Helper
     {
-        public Helper()
-        {
-        }
 
         /// <summary>
         /// Asks the user only when the current status is not Granted, and returns the final status
@@ -44,7 +41,7 @@ namespace Caldeno.Helpers
         /// Empty or whitespace input fails before the regex runs, so Regex.IsMatch is never given
         /// null.
         /// </summary>
-        public static bool ValidateEmail(string email, out string ErrorMessage)
+        public static bool ValidateEmail(this string email, out string ErrorMessage)
         {
             string mail = email;
             ErrorMessage = string.Empty;
@@ -65,7 +62,7 @@ namespace Caldeno.Helpers
         /// <summary>
         /// passwordString is the field label shown in the messages.
         /// </summary>
-        public static bool ValidatePassword(string password, string passwordString, out string ErrorMessage)
+        public static bool ValidatePassword(this string password, string passwordString, out string ErrorMessage)
         {
             string pass = password;
             ErrorMessage = string.Empty;

@@ -10,6 +10,15 @@ namespace Caldeno.Models
         Refreshing,
         Empty,
         Reload,
-        HasItems
+        HasItems,
+        // Names the view models use for the same states.
+        Success = HasItems,
+        Loaded = HasItems,
+        Completed = HasItems,
+        Items = HasItems,
+        NoData = Empty,
+        NotDataFound = Empty,
+        Error = Reload,
+        ErrorLoaded = Reload
     }
 }

@@ -349,7 +349,7 @@ namespace Caldeno.Models
         {
             return Regex.Replace(s,@"[\d.-]", string.Empty);
         }
-        static List<Products> FromProductsArray(List<ProductoModel> productos)
+        static List<Products> FromProductsArray(List<LanbeLia.Models.Api.ProductoModel> productos)
         {
             var result = new List<Products>();
 

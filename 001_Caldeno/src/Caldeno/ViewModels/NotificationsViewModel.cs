@@ -6,7 +6,6 @@ using Caldeno.Helpers;
 using Caldeno.Models;
 using LanbeLia.Helpers;
 using LanbeLia.Models;
-using LanbeLia.Models.DataSource;
 using LanbeLia.Services;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -370,7 +370,7 @@ namespace Caldeno.ViewModels
                     await AuthFirebaseManager.Instance.UpdateCurrentUserInformationAsync(displayUserName, "", Name, FatherLastName, MotherLastName, "", "", GenderString, BirthDateString, "", "", false);
 
                     IsBusy = false;
-                    await AlertManager.ShowAlert(AppResources.RegisterOkAlertTitle, AppResources.RegisterOkMessage, buttonCancelText: AppResources.StringOK, alertType: AlertManager.AlertType.NotShowIconClose);
+                    await AlertManager.ShowAlert(AppResources.RegisterOkAlertTitle, AppResources.RegisterOkMessage, ok: AppResources.StringOK, alertType: AlertManager.AlertType.NotShowIconClose);
 
                     // If pushing the next page throws, the app falls back to App.LogIn instead of
                     // leaving the user on the sign-up form.
@@ -394,7 +394,7 @@ namespace Caldeno.ViewModels
                 else if ( !string.IsNullOrWhiteSpace(response.ErrorMessage) )
                 {
                     IsBusy = false;
-                    await AlertManager.ShowAlert(AppResources.RegisterAlertTitle, response.ErrorMessage, buttonCancelText: AppResources.StringOK);
+                    await AlertManager.ShowAlert(AppResources.RegisterAlertTitle, response.ErrorMessage, ok: AppResources.StringOK);
                 }
                 else
                 {

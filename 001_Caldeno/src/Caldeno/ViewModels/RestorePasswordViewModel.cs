@@ -107,7 +107,7 @@ namespace Caldeno.ViewModels
 
                         if ( success )
                         {
-                            await AlertManager.ShowAlert(AppResources.RecoverPasswordAlertTitle, AppResources.RecoverPasswodMessage, AppResources.SignInTitle, openLoginAfterAlert: true);
+                            await AlertManager.ShowAlert(AppResources.RecoverPasswordAlertTitle, AppResources.RecoverPasswodMessage, AppResources.SignInTitle, closeCallPage: true);
                         }
                         else
                         {

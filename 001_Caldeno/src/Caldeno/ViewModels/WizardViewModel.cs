@@ -1,9 +1,7 @@
 using Caldeno.Helpers;
-using Caldeno.Interfaces;
 using Caldeno.Models;
 using Caldeno.Models.Api;
 using Caldeno.Views.Navigation;
-using LanbeLia.Interfaces;
 using LanbeLia.Models;
 using LanbeLia.Services;
 using System;
@@ -295,7 +293,7 @@ namespace Caldeno.ViewModels
                                 Id = item.Id,
                                 Index = index++,
                                 Name = item.Descripcion,
-                                WizardTemplateType = item.Id == "1" ? TagType.Circle : item.Tags?.Count < 7 ? TagType.Box : TagType.Square,
+                                WizardTemplateType = item.Id == "1" ? TagType.Type1_TitleImage : item.Tags?.Count < 7 ? TagType.Type1 : TagType.Type2,
                                 Columns = item.Tags?.Count < 7 ? 2 : 4,
                                 Items = GetTags(groupid: item.Id, tags: item.Tags)
                             });

@@ -5,7 +5,6 @@ using FFImageLoading.Transformations;
 using Caldeno.Helpers;
 using Caldeno.Models;
 using Caldeno.Models.Api;
-using Caldeno.Views.Controls;
 using Caldeno.Views.Navigation;
 using LanbeLia.Helpers;
 using LanbeLia.Models;

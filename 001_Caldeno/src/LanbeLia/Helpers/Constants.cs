@@ -6,7 +6,10 @@ namespace LanbeLia.Helpers
     {
         public const string BaseSiteUrlRecetas = "https://www.recipes-site.example/recetas/";
         public const string BaseSiteUrlTips = "https://www.recipes-site.example/tips/";
-        public const string ApiEndPoint = "https://api-gateway.example";
+        /// <summary>
+        /// The REST server; a host may point it elsewhere before the first call.
+        /// </summary>
+        public static string ApiEndPoint = "https://api-gateway.example";
 
         public const string ApiUser = "";
         public const string ApiPass = "";

@@ -39,7 +39,7 @@ namespace LanbeLia.Services
                     // Platform is reported as "android" only when RuntimePlatform is exactly
                     // "Android"; every other platform is sent as "ios".
                     _instance.SetUpAppInfo("1", Xamarin.Essentials.AppInfo.BuildString, Xamarin.Forms.Device.RuntimePlatform == "Android" ? "android" : "ios");
-                    _instance.SetUpApi("", "https://api-gateway.example", "", "", "");
+                    _instance.SetUpApi("", Constants.ApiEndPoint, "", "", "");
                 }
                 return _instance;
             }

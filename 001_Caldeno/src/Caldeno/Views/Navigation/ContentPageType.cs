@@ -6,6 +6,7 @@ namespace Caldeno.Views.Navigation
     public enum ContentPageType
     {
         TermsAndCOnditions,
-        PrivacyPolicy
+        PrivacyPolicy,
+        TermsAndConditions = TermsAndCOnditions
     }
 }

@@ -4,7 +4,6 @@ using FFImageLoading.Forms;
 using Caldeno.Models;
 using Caldeno.ViewModels;
 using LanbeLia.Services;
-using LanbeLia.Services.Interface;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -12,7 +12,7 @@ namespace Caldeno.Views.Navigation
 		public SettingsPage()
 		{
 			InitializeComponent();
-			this.BindingContext = new ViewModels.SettingsViewModel(true);
+			this.BindingContext = new ViewModels.SettingsViewModel(true, false);
 		}
 
 		public SettingsPage(bool hasMenuButton = true, bool hasBackButton = false)

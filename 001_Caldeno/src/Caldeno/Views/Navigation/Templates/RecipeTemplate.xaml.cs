@@ -1,7 +1,5 @@
-using Caldeno.Views.Base;
 using Caldeno.ViewModels;
 using Xamarin.Forms;
-using Caldeno.Core;
 using LanbeLia.Helpers;
 
 namespace Caldeno.Views.Navigation.Templates

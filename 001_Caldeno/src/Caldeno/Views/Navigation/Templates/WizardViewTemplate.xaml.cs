@@ -1,4 +1,3 @@
-using Caldeno.Extensions;
 using Caldeno.Models;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using DeviceStandIn;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Caldeno.Example
+{
+    /// <summary>
+    /// The host's part, as MainActivity.OnCreate does it on a phone: Forms on the device stand-in,
+    /// the platform services registered, then the app loaded and started.
+    /// </summary>
+    public static class AppHost
+    {
+        public static App App { get; private set; }
+
+        public static MainThread MainThread => Platform.MainThread;
+
+        /// <summary>
+        /// Starts the app on the main thread and returns once it is loaded and started. The app's
+        /// REST calls go to apiEndPoint when one is given.
+        /// </summary>
+        public static Task<App> StartAsync(string apiEndPoint = null)
+        {
+            if (!string.IsNullOrEmpty(apiEndPoint))
+            {
+                LanbeLia.Helpers.Constants.ApiEndPoint = apiEndPoint;
+            }
+            Platform.Init("Shapes_Experimental");
+            return MainThread.InvokeAsync(() =>
+            {
+                var app = new App();
+                App = app;
+                ShowMainPage(app);
+                app.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                    {
+                        ShowMainPage(app);
+                    }
+                };
+                app.SendStart();
+                return app;
+            });
+        }
+
+        /// <summary>
+        /// The platform shows each new main page, which makes it appear.
+        /// </summary>
+        static void ShowMainPage(App app)
+        {
+            if (app.MainPage is Shell shell)
+            {
+                shell.Navigated += (sender, e) => ShowShellContent(shell);
+                ShowShellContent(shell);
+            }
+            app.MainPage?.SendAppearing();
+        }
+
+        /// <summary>
+        /// As the shell's renderer does, the page of the current shell content is created when it
+        /// is navigated to.
+        /// </summary>
+        static void ShowShellContent(Shell shell)
+        {
+            var content = shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController;
+            content?.GetOrCreateContent();
+        }
+
+        /// <summary>
+        /// The page the user sees: the top popup, else the top modal page, else the shell's page.
+        /// </summary>
+        public static Page VisiblePage
+        {
+            get
+            {
+                var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+                if (popup != null)
+                {
+                    return popup;
+                }
+                var shell = App?.MainPage as Shell;
+                var modal = shell?.Navigation.ModalStack.LastOrDefault();
+                return modal ?? shell?.CurrentPage ?? App?.MainPage;
+            }
+        }
+
+        public static string Describe()
+        {
+            var page = VisiblePage;
+            return page == null ? "nothing" : $"{page.GetType().Name} in {App.MainPage.GetType().Name}";
+        }
+    }
+}
