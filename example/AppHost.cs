@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DeviceStandIn;
+using LanbeLia.Services.Geofence;
+using Plugin.FirebasePushNotification;
+using Plugin.Geofence;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -11,7 +14,7 @@ namespace Caldeno.Example
     /// The host's part, as MainActivity.OnCreate does it on a phone: Forms on the device stand-in,
     /// the platform services registered, then the app loaded and started.
     /// </summary>
-    public static class AppHost
+    public static partial class AppHost
     {
         public static App App { get; private set; }
 
@@ -28,6 +31,10 @@ namespace Caldeno.Example
                 LanbeLia.Helpers.Constants.ApiEndPoint = apiEndPoint;
             }
             Platform.Init("Shapes_Experimental");
+            // As MainApplication and MainActivity do before the app loads: the push plugin, and the
+            // geofence plugin with the app's listener.
+            CrossFirebasePushNotification.Initialize();
+            CrossGeofence.Initialize<CrossGeofenceListener>();
             return MainThread.InvokeAsync(() =>
             {
                 var app = new App();
@@ -41,6 +48,9 @@ namespace Caldeno.Example
                     }
                 };
                 app.SendStart();
+                // The plugin registers the device (autoRegistration) and its token arrives once the
+                // app has started.
+                Push.RegisterForPushNotifications();
                 return app;
             });
         }

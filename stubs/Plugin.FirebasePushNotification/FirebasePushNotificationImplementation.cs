@@ -44,13 +44,9 @@ namespace Plugin.FirebasePushNotification
             }
         }
 
-        // Whether RegisterForPushNotifications has been called.
-        public bool IsRegistered { get; private set; }
-
         // Registers the device; when no token exists yet, one is issued.
         public void RegisterForPushNotifications()
         {
-            IsRegistered = true;
             if (Token == null)
             {
                 IssueToken();

@@ -1,11 +1,11 @@
 // Stand-in for Plugin.Geofence: the entry point. Current is the one geofence service;
-// Initialize registers the listener that hears about its events, as the Android app does at
-// start.
+// Initialize, called by the host at start as the Android app does, sets it up afresh (no regions,
+// no known position) with the listener that hears about its events.
 namespace Plugin.Geofence
 {
     public static class CrossGeofence
     {
-        private static readonly GeofenceImplementation _current = new GeofenceImplementation();
+        private static GeofenceImplementation _current = new GeofenceImplementation();
 
         public static IGeofence Current
         {
@@ -14,7 +14,7 @@ namespace Plugin.Geofence
 
         public static void Initialize<T>() where T : IGeofenceListener, new()
         {
-            _current.Listener = new T();
+            _current = new GeofenceImplementation { Listener = new T() };
         }
     }
 }

@@ -86,10 +86,5 @@ namespace Plugin.Geofence
         {
             get { return LastEnterTime.HasValue ? DateTime.Now - LastEnterTime.Value : (TimeSpan?)null; }
         }
-
-        public override string ToString()
-        {
-            return $"{Transition} {RegionId}";
-        }
     }
 }
