@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Caldeno.Services.Stub;
 using DeviceStandIn;
+using LanbeLia.Services;
+using LanbeLia.Services.Geofence;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -17,6 +20,15 @@ namespace Caldeno.Example
 
         public static MainThread MainThread => Platform.MainThread;
 
+        // The platform services, as the Android part provides them; they live for the process.
+        public static AuthFirebaseManagerStandIn Auth { get; } = new AuthFirebaseManagerStandIn();
+        public static DBFirebaseManagerStandIn Database { get; } = new DBFirebaseManagerStandIn();
+        public static RemoteConfigManagerStandIn RemoteConfig { get; } = new RemoteConfigManagerStandIn();
+        public static GoogleManagerStandIn Google { get; } = new GoogleManagerStandIn();
+        public static FacebookManagerStandIn Facebook { get; } = new FacebookManagerStandIn();
+        public static AppleManagerStandIn Apple { get; } = new AppleManagerStandIn();
+        public static LocalNotificationStandIn LocalNotification { get; } = new LocalNotificationStandIn();
+
         /// <summary>
         /// Starts the app on the main thread and returns once it is loaded and started. The app's
         /// REST calls go to apiEndPoint when one is given.
@@ -28,6 +40,13 @@ namespace Caldeno.Example
                 LanbeLia.Helpers.Constants.ApiEndPoint = apiEndPoint;
             }
             Platform.Init("Shapes_Experimental");
+            DependencyService.RegisterSingleton<IAuthFirebaseManager>(Auth);
+            DependencyService.RegisterSingleton<IDBFirebaseManager>(Database);
+            DependencyService.RegisterSingleton<IRemoteConfigManager>(RemoteConfig);
+            DependencyService.RegisterSingleton<IGoogleManager>(Google);
+            DependencyService.RegisterSingleton<IFacebookManager>(Facebook);
+            DependencyService.RegisterSingleton<IAppleManager>(Apple);
+            DependencyService.RegisterSingleton<ILocalNotification>(LocalNotification);
             return MainThread.InvokeAsync(() =>
             {
                 var app = new App();
