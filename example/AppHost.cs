@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Web;
 using Caldeno.Services.Stub;
 using DeviceStandIn;
+using LanbeLia.Helpers;
 using LanbeLia.Services;
 using LanbeLia.Services.Geofence;
 using Rg.Plugins.Popup.Services;
@@ -102,6 +104,23 @@ namespace Caldeno.Example
                 var shell = App?.MainPage as Shell;
                 var modal = shell?.Navigation.ModalStack.LastOrDefault();
                 return modal ?? shell?.CurrentPage ?? App?.MainPage;
+            }
+        }
+
+        /// <summary>
+        /// What MainActivity's GetDynamicLinkOnCompleteListerner does with the link the app was
+        /// opened with: a password-reset link (mode=resetPassword with an oobCode) sets the reset
+        /// flag and code, then asks the app to open the change-password page. Runs on the main
+        /// thread.
+        /// </summary>
+        public static void HandleLink(string link)
+        {
+            var query = HttpUtility.ParseQueryString(new Uri(link).Query);
+            if (query["mode"] == "resetPassword" && query["oobCode"] != null)
+            {
+                AppMobileSettings.ResetPassword = true;
+                AppMobileSettings.ResetPassordCode = query["oobCode"];
+                App.GoToChangePassword();
             }
         }
 
