@@ -73,7 +73,13 @@ namespace Caldeno.Example
         {
             if (app.MainPage is Shell shell)
             {
-                shell.Navigated += (sender, e) => ShowShellContent(shell);
+                shell.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentState))
+                    {
+                        ShowShellContent(shell);
+                    }
+                };
                 ShowShellContent(shell);
             }
             app.MainPage?.SendAppearing();

@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Caldeno.Api.Stub;
 using Caldeno.Example;
+using LanbeLia.Helpers;
+using LanbeLia.Models;
 using Microsoft.AspNetCore.Builder;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -51,7 +53,13 @@ namespace Caldeno.Tests
 
         protected ApiFixture Api { get; }
 
-        protected async Task<App> StartAppAsync()
+        protected const string Password = "Clave1234";
+
+        /// <summary>
+        /// Starts the app on a phone with empty storage and no one signed in; signedIn runs before
+        /// the start, for a test that starts with a user already signed in.
+        /// </summary>
+        protected async Task<App> StartAppAsync(Action signedIn = null)
         {
             if (AppHost.MainThread != null)
             {
@@ -59,9 +67,38 @@ namespace Caldeno.Tests
             }
             Preferences.Clear();
             SecureStorage.RemoveAll();
+            AppHost.Auth.LogOut();
+            signedIn?.Invoke();
             var app = await AppHost.StartAsync(Api.BaseUrl);
             await WaitFor(() => Shell.Current?.CurrentPage != null);
             return app;
+        }
+
+        /// <summary>
+        /// A member who signed in on an earlier run: the app starts in the member's shell.
+        /// </summary>
+        protected async Task<string> StartAsMemberAsync()
+        {
+            var email = await RegisterUserAsync();
+            await StartAppAsync(() =>
+            {
+                var login = AppHost.Auth.SignInAsync(FirebaseSignInMethod.EmailAndPassword, email, Password).Result;
+                App.SaveLoginInfo(login);
+                AppMobileSettings.IsLogin = true;
+            });
+            await WaitFor(() => Shell.Current?.CurrentPage is Views.Navigation.HomePage);
+            return email;
+        }
+
+        /// <summary>
+        /// A new e-mail account in the sign-in stand-in; nobody stays signed in.
+        /// </summary>
+        protected static async Task<string> RegisterUserAsync()
+        {
+            var email = $"u{Guid.NewGuid():N}@example.com";
+            Assert.True((await AppHost.Auth.SignInAsync(FirebaseSignInMethod.Register, email, Password)).SuccessfullLogin);
+            AppHost.Auth.LogOut();
+            return email;
         }
 
         protected static Task<T> UI<T>(Func<T> func) => AppHost.MainThread.InvokeAsync(func);
@@ -80,7 +117,8 @@ namespace Caldeno.Tests
             {
                 if (DateTime.UtcNow > deadline)
                 {
-                    throw new TimeoutException("The app never reached the expected state; it shows " + await UI(AppHost.Describe));
+                    throw new TimeoutException("The app never reached the expected state; it shows " + await UI(AppHost.Describe)
+                        + string.Concat(AppHost.MainThread.Errors.Select(e => "\n" + e)));
                 }
                 await Task.Delay(50);
             }

@@ -18,8 +18,6 @@ namespace Caldeno.Tests
 {
     public class SignInTests : AppTest
     {
-        const string Password = "Clave1234";
-
         public SignInTests(ApiFixture api) : base(api)
         {
         }
