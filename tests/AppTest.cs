@@ -68,6 +68,10 @@ namespace Caldeno.Tests
             Preferences.Clear();
             SecureStorage.RemoveAll();
             AppHost.Auth.LogOut();
+            // The sign-in reaches the app's REST service, which needs Forms on the device stand-in
+            // and, when it is the first use in the process, the server's address.
+            DeviceStandIn.Platform.Init("Shapes_Experimental");
+            LanbeLia.Helpers.Constants.ApiEndPoint = Api.BaseUrl;
             signedIn?.Invoke();
             var app = await AppHost.StartAsync(Api.BaseUrl);
             await WaitFor(() => Shell.Current?.CurrentPage != null);
