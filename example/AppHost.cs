@@ -53,6 +53,15 @@ namespace Caldeno.Example
             if (app.MainPage is Shell shell)
             {
                 shell.Navigated += (sender, e) => ShowShellContent(shell);
+                // Shell raises Navigated to another item only once that item's page has appeared,
+                // so its page is created as soon as the item becomes current.
+                shell.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentItem))
+                    {
+                        ShowShellContent(shell);
+                    }
+                };
                 ShowShellContent(shell);
             }
             app.MainPage?.SendAppearing();

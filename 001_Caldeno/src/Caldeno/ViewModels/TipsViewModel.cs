@@ -298,7 +298,7 @@ namespace Caldeno.ViewModels
                 }
                 // Empty is shown only when no tips are held at all, including any kept from an
                 // earlier load.
-                ListTipsStatus = Tips.Count > 0 ? ListStatus.None : ListStatus.Empty;
+                ListTipsStatus = Tips.Count > 0 ? ListStatus.HasItems : ListStatus.Empty;
 
                 // Favourites are passed on as returned, whether or not the call succeeded.
                 App.UpdateFavs(await favsTask);
@@ -329,7 +329,7 @@ namespace Caldeno.ViewModels
             {
                 // After an exception, lists that still hold items keep showing them; only empty
                 // lists ask for a reload.
-                ListTipsStatus = Tips.Count > 0 ? ListStatus.None : ListStatus.Reload;
+                ListTipsStatus = Tips.Count > 0 ? ListStatus.HasItems : ListStatus.Reload;
                 ListRecipesStatus = Recipes.Count > 0 ? ListStatus.None : ListStatus.Reload;
             }
 
