@@ -23,9 +23,23 @@ namespace Caldeno.Tests
 
         public string BaseUrl { get; private set; }
 
+        /// <summary>
+        /// While true the server answers every request with 503, as a server that is down.
+        /// </summary>
+        public bool Down { get; set; }
+
         public async Task InitializeAsync()
         {
             api = ApiServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            api.Use(async (context, next) =>
+            {
+                if (Down)
+                {
+                    context.Response.StatusCode = 503;
+                    return;
+                }
+                await next();
+            });
             await api.StartAsync();
             BaseUrl = api.Urls.First();
         }

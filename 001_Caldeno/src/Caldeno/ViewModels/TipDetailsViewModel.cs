@@ -255,6 +255,9 @@ namespace Caldeno.ViewModels
             OnPropertyChanged(nameof(TextPart1));
             OnPropertyChanged(nameof(TextPart2));
 
+            // The rating shown and the user's own rating belong to the new tip.
+            LoadDataAsync();
+
             ScrollToTop?.Invoke();
         }
 
