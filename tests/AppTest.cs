@@ -82,6 +82,10 @@ namespace Caldeno.Tests
             Preferences.Clear();
             SecureStorage.RemoveAll();
             AppHost.Auth.LogOut();
+            // The host's address and platform are set before a signed-in user is stored, as
+            // SessionManager reads both when it is first used.
+            LanbeLia.Helpers.Constants.ApiEndPoint = Api.BaseUrl;
+            DeviceStandIn.Platform.Init("Shapes_Experimental");
             signedIn?.Invoke();
             var app = await AppHost.StartAsync(Api.BaseUrl);
             await WaitFor(() => Shell.Current?.CurrentPage != null);
