@@ -1,5 +1,7 @@
 using System;
 using Caldeno.Views;
+using Caldeno.Views.Navigation.Alerts;
+using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -110,10 +112,12 @@ namespace Caldeno.ViewModels
 		#region Methods
 
 		/// <summary>
-		/// Notifications and search buttons bind to commands that do nothing when tapped.
+		/// The notifications button opens the notifications popup; the search button binds to a
+		/// command that does nothing when tapped.
 		/// </summary>
-		void ExecuteNotificationsCommand(object obj)
+		async void ExecuteNotificationsCommand(object obj)
         {
+            await Shell.Current.Navigation.PushPopupAsync(new NotifiationsPopupPage());
         }
         void ExecuteSearchCommand (object obj)
         {
