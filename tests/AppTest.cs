@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Caldeno.Api.Stub;
 using Caldeno.Example;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -22,6 +23,9 @@ namespace Caldeno.Tests
         WebApplication api;
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>The server's in-memory state, for tests that need the catalogue without some rows.</summary>
+        internal ApiStore Store => api.Services.GetRequiredService<ApiStore>();
 
         public async Task InitializeAsync()
         {

@@ -138,6 +138,9 @@ namespace Caldeno.Api.Stub
 
         int _nextFav = 1, _nextList = 1, _nextTipFav = 1, _nextRating = 1, _nextTipRating = 1, _nextComment = 1, _nextTaste = 1;
 
+        /// <summary>The catalogue this store serves; in-process tests take rows away from it.</summary>
+        public Catalog Catalog => _catalog;
+
         public ApiStore() : this(Catalog.Load())
         {
         }
