@@ -73,7 +73,15 @@ namespace Caldeno.Example
         {
             if (app.MainPage is Shell shell)
             {
-                shell.Navigated += (sender, e) => ShowShellContent(shell);
+                // The shell raises Navigated only once the new content's page exists, so the page
+                // is created as the shell's state changes, before that.
+                shell.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentState))
+                    {
+                        ShowShellContent(shell);
+                    }
+                };
                 ShowShellContent(shell);
             }
             app.MainPage?.SendAppearing();
