@@ -60,6 +60,34 @@ namespace Caldeno.Tests
         }
 
         [Fact]
+        public async Task Reload_on_a_step_without_options_loads_the_steps_again_once()
+        {
+            // The server has no published option for the second step yet.
+            var tags = Api.Store.Catalog.Seed["preguntas"][1]["tags"].AsArray();
+            foreach (var tag in tags)
+                tag["estatus"] = "draft";
+            WizardViewModel wizard;
+            try
+            {
+                wizard = await OpenWizardAsync();
+                await Pick(wizard, "Pollo");
+                Assert.Empty(await UI(() => wizard.WizardItems[1].Items));
+            }
+            finally
+            {
+                foreach (var tag in tags)
+                    tag["estatus"] = "published";
+            }
+
+            await UI(() => wizard.ReloadCommand.Execute(null));
+
+            await WaitFor(() => !wizard.IsBusy && wizard.WizardItems.Count > 0);
+            Assert.Equal(new[] { "1", "2", "3" }, await UI(() => wizard.WizardItems.Select(w => w.Id).ToList()));
+            Assert.Equal(new[] { "Rápido", "Elaborado" }, await UI(() => wizard.WizardItems[1].Items.Select(i => i.Name).ToList()));
+            Assert.Equal(0, await UI(() => wizard.WizardSelected));
+        }
+
+        [Fact]
         public async Task Close_goes_home_and_restarts_the_wizard()
         {
             var wizard = await OpenWizardAsync();

@@ -259,7 +259,8 @@ namespace Caldeno.ViewModels
                     w.Items?.ForEach(i => { i.Opacity = 1; });
                 });
             }
-            // Loads the steps again and appends them to WizardItems, which is never cleared here.
+            // Loads the steps again in place of the ones shown.
+            WizardItems.Clear();
             await LoadDataAsync();
         }
         async Task LoadDataAsync()
