@@ -28,17 +28,17 @@ namespace Caldeno.Tests
             var wizard = await OpenWizardAsync();
 
             var steps = await UI(() => wizard.WizardItems.ToList());
-            Assert.Equal(new[] { "1", "2", "3" }, steps.Select(s => s.Id));
-            Assert.Equal(new[] { TagType.Type1_TitleImage, TagType.Type1, TagType.Type1 }, steps.Select(s => s.WizardTemplateType));
+            Assert.Equal(new[] { "1", "2", "3" }, await UI(() => steps.Select(s => s.Id).ToList()));
+            Assert.Equal(new[] { TagType.Type1_TitleImage, TagType.Type1, TagType.Type1 }, await UI(() => steps.Select(s => s.WizardTemplateType).ToList()));
             // The draft tag "Navidad" is left out.
-            Assert.Equal(new[] { "Pollo", "Carne", "Pescado", "Pasta", "Ensalada", "Postre", "Vegetariano" }, steps[0].Items.Select(i => i.Name));
-            Assert.True(steps[0].IsCurrent);
+            Assert.Equal(new[] { "Pollo", "Carne", "Pescado", "Pasta", "Ensalada", "Postre", "Vegetariano" }, await UI(() => steps[0].Items.Select(i => i.Name).ToList()));
+            Assert.True(await UI(() => steps[0].IsCurrent));
 
             await UI(() => wizard.OnSelectItemCommand.Execute(steps[0].Items[1]));
 
             Assert.Equal(1, await UI(() => wizard.WizardSelected));
             Assert.True(await UI(() => steps[1].IsCurrent && !steps[0].IsCurrent));
-            Assert.Equal(new[] { 0.3, 1, 0.3, 0.3, 0.3, 0.3, 0.3 }, steps[0].Items.Select(i => i.Opacity));
+            Assert.Equal(new[] { 0.3, 1, 0.3, 0.3, 0.3, 0.3, 0.3 }, await UI(() => steps[0].Items.Select(i => i.Opacity).ToList()));
         }
 
         [Fact]
