@@ -73,8 +73,6 @@ namespace Caldeno.Example
         {
             if (app.MainPage is Shell shell)
             {
-                // The shell raises Navigated only once the new content's page exists, so the page
-                // is created as the shell's state changes, before that.
                 shell.PropertyChanged += (sender, e) =>
                 {
                     if (e.PropertyName == nameof(Shell.CurrentState))
