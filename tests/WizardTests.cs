@@ -14,7 +14,8 @@ namespace Caldeno.Tests
 {
     /// <summary>
     /// The "Te sugiero" wizard, its results and the notifications list, reached from the app's
-    /// start as a guest: the main button opens the wizard, the top bar the notifications.
+    /// start as a guest or a member: the main button opens the wizard, the top bar the
+    /// notifications.
     /// </summary>
     public class WizardTests : AppTest
     {
@@ -102,7 +103,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task The_results_list_the_recipes_for_the_chosen_tags_with_chips_paging_and_restart()
         {
-            var wizard = await OpenWizardAsync();
+            var wizard = await OpenWizardAsync(asMember: true);
 
             await Pick(wizard, "Pollo");
             await Pick(wizard, "Rápido");
@@ -233,12 +234,15 @@ namespace Caldeno.Tests
         }
 
         /// <summary>
-        /// Signs in as a guest and taps the main button ("Te sugiero") on the home page; returns
-        /// once the wizard has its steps.
+        /// Signs in as a guest (or starts as a member) and taps the main button ("Te sugiero") on
+        /// the home page; returns once the wizard has its steps.
         /// </summary>
-        async Task<WizardViewModel> OpenWizardAsync()
+        async Task<WizardViewModel> OpenWizardAsync(bool asMember = false)
         {
-            await SignInAsGuestAsync();
+            if (asMember)
+                await StartAsMemberAsync();
+            else
+                await SignInAsGuestAsync();
             await UI(() => ((TabBarViewModel)Find<MainButton>(CurrentPage).BindingContext).TapOnTabIten.Execute(AppResources.TabIdSuggest));
             await WaitFor(() => CurrentPage is WizardPage);
             var wizard = await UI(() => (WizardViewModel)CurrentPage.BindingContext);
