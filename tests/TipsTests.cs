@@ -43,28 +43,40 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task Offline_the_tips_tab_asks_for_a_reload_that_fills_it_once_online()
+        public async Task Without_tips_the_list_is_empty_and_offline_it_asks_for_a_reload_that_fills_it()
         {
             await StartAsMemberAsync();
+            // The server has no published tip yet.
+            foreach (var tip in Api.Store.Catalog.Tips)
+                tip["status"] = "draft";
+            TipsViewModel tips;
+            try
+            {
+                tips = await OpenTipsAsync();
+                await WaitFor(() => tips.ListTipsStatus == ListStatus.Empty);
+            }
+            finally
+            {
+                foreach (var tip in Api.Store.Catalog.Tips)
+                    tip.Remove("status");
+            }
+
             try
             {
                 Connectivity.SetNetworkAccess(NetworkAccess.None);
-                var tips = await OpenTipsAsync();
-
-                await WaitFor(() => tips.ListTipsStatus == ListStatus.Reload && Popup<AlertPage>() != null);
+                await UI(() => tips.RefreshCommand.Execute(null));
+                await WaitFor(() => tips.ListTipsStatus == ListStatus.Reload && Popup<AlertPage>() != null && !tips.IsRefreshing);
                 Assert.Equal(AppResources.InternetTitle, await UI(() => ((AlertViewModel)Popup<AlertPage>().BindingContext).Title));
                 Assert.Empty(await UI(() => tips.Tips.ToList()));
-
-                Connectivity.SetNetworkAccess(NetworkAccess.Internet);
-                await UI(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync());
-                await UI(() => tips.RefreshCommand.Execute(null));
-                await WaitFor(() => tips.ListTipsStatus == ListStatus.HasItems && !tips.IsRefreshing);
-                Assert.NotEmpty(await UI(() => tips.Tips.ToList()));
             }
             finally
             {
                 Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             }
+            await UI(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync());
+            await UI(() => tips.RefreshCommand.Execute(null));
+            await WaitFor(() => tips.ListTipsStatus == ListStatus.HasItems && !tips.IsRefreshing);
+            Assert.NotEmpty(await UI(() => tips.Tips.ToList()));
         }
 
         [Fact]
