@@ -362,6 +362,7 @@ namespace Caldeno.ViewModels
                 var response = await AuthFirebaseManager.RegisterWithEmailAndPasswordAsync(Email, Password);
                 if ( response.SuccessfullLogin )
                 {
+                    App.SaveLoginInfo(response);
                     // Names are joined with single spaces and trimmed at the ends; an empty middle
                     // part still leaves a double space inside.
                     var displayUserName = $"{Name} {FatherLastName} {MotherLastName}"?.Trim();
