@@ -40,7 +40,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task The_first_e_mail_login_opens_the_walkthrough()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
 
             await LogInAsync(email, Password);
@@ -53,7 +53,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_wrong_password_and_an_empty_e_mail_each_alert_and_stay_on_the_login_page()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
 
             await LogInAsync(email, "Otra1234");
@@ -71,7 +71,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task The_tastes_quiz_after_the_walkthrough_saves_the_answers_and_the_next_login_skips_it()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
             await LogInAsync(email, Password);
             await WaitFor(() => CurrentPage is WalkthroughPage);
@@ -94,6 +94,23 @@ namespace Caldeno.Tests
             await WaitFor(() => Shell.Current?.CurrentPage is LoginPage);
             await LogInAsync(email, Password);
             await WaitFor(() => Application.Current.MainPage is AppShell && Shell.Current.CurrentPage is HomePage);
+        }
+
+        [Fact]
+        public async Task Leaving_the_quiz_unanswered_enters_the_app_without_saving_tastes()
+        {
+            var email = await RegisterUserAsync();
+            await StartAppAsync();
+            await LogInAsync(email, Password);
+            await WaitFor(() => CurrentPage is WalkthroughPage);
+            await UI(() => ((WalkthroughViewModel)CurrentPage.BindingContext).OnCloseCommand.Execute(null));
+            await WaitFor(() => CurrentPage is MisGustosPage);
+
+            await UI(() => ((MisGustosViewModel)CurrentPage.BindingContext).OnTapBackCommand.Execute(null));
+
+            await WaitFor(() => Application.Current.MainPage is AppShell && Shell.Current.CurrentPage is HomePage);
+            var tastes = await AppHost.MainThread.InvokeAsync(() => LanbeLia.Services.SessionManager.Instance.GetMyTastes());
+            Assert.Empty(tastes.SuccessResponse.Data);
         }
 
         [Fact]
@@ -161,7 +178,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Logging_out_returns_to_the_login_shell_with_the_user_data_cleared()
         {
-            await LogInToHomeAsync();
+            await StartAsMemberAsync();
 
             await UI(() => ((AppShellViewModel)Shell.Current.BindingContext).MenuCommand.Execute("0"));
 
@@ -175,7 +192,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Closing_the_walkthrough_opened_from_settings_goes_back_to_settings()
         {
-            await LogInToHomeAsync();
+            await StartAsMemberAsync();
             await UI(() => Shell.Current.GoToAsync("//cofig"));
             await WaitFor(() => Shell.Current.CurrentPage is SettingsPage);
 
@@ -233,7 +250,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Registering_an_e_mail_already_in_use_gives_firebase_s_text()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
             var register = await OpenRegisterAsync();
 
@@ -251,7 +268,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Recovering_the_password_of_a_known_e_mail_issues_a_reset_code_and_returns_to_login()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
             var recover = await OpenRecoverAsync();
 
@@ -280,7 +297,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Restoring_the_password_from_the_reset_link_makes_the_new_password_work_and_the_old_one_fail()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
             Assert.True(await AppHost.Auth.SendResetPasswordAsync(email));
 
@@ -304,7 +321,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task An_expired_reset_code_is_refused_and_the_password_stays()
         {
-            var email = await NewUserAsync();
+            var email = await RegisterUserAsync();
             await StartAppAsync();
             Assert.True(await AppHost.Auth.SendResetPasswordAsync(email));
             var reset = AppHost.Auth.ResetCodes.Last(code => code.Email == email);
@@ -337,21 +354,6 @@ namespace Caldeno.Tests
             await WaitFor(() => Application.Current.MainPage is AppShellLogin && CurrentPage is RegisterPage, 15000);
             Assert.False(await UI(() => AppMobileSettings.IsGuestUser));
             Assert.False(AppHost.Auth.HasCurrentUser);
-        }
-
-        /// <summary>
-        /// A new user's first login on this phone: the walkthrough, then the quiz left unanswered.
-        /// </summary>
-        async Task LogInToHomeAsync()
-        {
-            var email = await NewUserAsync();
-            await StartAppAsync();
-            await LogInAsync(email, Password);
-            await WaitFor(() => CurrentPage is WalkthroughPage);
-            await UI(() => ((WalkthroughViewModel)CurrentPage.BindingContext).OnCloseCommand.Execute(null));
-            await WaitFor(() => CurrentPage is MisGustosPage);
-            await UI(() => ((MisGustosViewModel)CurrentPage.BindingContext).OnTapBackCommand.Execute(null));
-            await WaitFor(() => Application.Current.MainPage is AppShell && Shell.Current.CurrentPage is HomePage);
         }
 
         static async Task<RegisterViewModel> OpenRegisterAsync()
@@ -391,13 +393,6 @@ namespace Caldeno.Tests
             await WaitFor(() => AlertText() == text);
             await UI(() => Alert().OnOkCommand.Execute(null));
             await WaitFor(() => Alert() == null);
-        }
-
-        static async Task<string> NewUserAsync()
-        {
-            var email = $"u{Guid.NewGuid():N}@example.com";
-            Assert.True((await AppHost.Auth.SignInAsync(FirebaseSignInMethod.Register, email, Password)).SuccessfullLogin);
-            return email;
         }
 
         static LoginViewModel Login() => (LoginViewModel)Shell.Current.CurrentPage.BindingContext;
