@@ -114,6 +114,22 @@ namespace Caldeno.Tests
         }
 
         [Fact]
+        public async Task Closing_the_first_walkthrough_of_a_user_with_saved_tastes_enters_the_app()
+        {
+            var email = await RegisterUserAsync();
+            await StartAppAsync();
+            await LogInAsync(email, Password);
+            await WaitFor(() => CurrentPage is WalkthroughPage);
+            // The tastes were saved on another phone.
+            var saved = await AppHost.MainThread.InvokeAsync(() => LanbeLia.Services.SessionManager.Instance.SaveMyTastes("25", "40", "15", "45", "Descubrir nuevas recetas", "", "Pollo", "Ninguna"));
+            Assert.True(saved.IsSuccess);
+
+            await UI(() => ((WalkthroughViewModel)CurrentPage.BindingContext).OnCloseCommand.Execute(null));
+
+            await WaitFor(() => Application.Current.MainPage is AppShell && Shell.Current.CurrentPage is HomePage);
+        }
+
+        [Fact]
         public async Task Google_sign_in_runs_the_firebase_sign_in_with_the_google_token()
         {
             await StartAppAsync();
@@ -319,25 +335,45 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task An_expired_reset_code_is_refused_and_the_password_stays()
+        public async Task An_expired_or_already_used_reset_code_is_refused_and_the_password_stays()
         {
             var email = await RegisterUserAsync();
             await StartAppAsync();
             Assert.True(await AppHost.Auth.SendResetPasswordAsync(email));
-            var reset = AppHost.Auth.ResetCodes.Last(code => code.Email == email);
-            reset.ExpiresAt = DateTime.UtcNow.AddMinutes(-1);
+            var expired = AppHost.Auth.ResetCodes.Last(code => code.Email == email);
+            expired.ExpiresAt = DateTime.UtcNow.AddMinutes(-1);
+            Assert.True(await AppHost.Auth.SendResetPasswordAsync(email));
+            var used = AppHost.Auth.ResetCodes.Last(code => code.Email == email);
+            Assert.True((await AppHost.Auth.ConfirmResetPasswordAsync(used.Code, Password)).passed);
 
-            await UI(() => AppHost.HandleLink(reset.Link));
+            await UI(() => AppHost.HandleLink(expired.Link));
             await WaitFor(() => CurrentPage is RestorePasswordPage);
-            await UI(() =>
-            {
-                var restore = (RestorePasswordViewModel)CurrentPage.BindingContext;
-                restore.NewPassword = restore.ConfirmNewPassword = "Nueva2025";
-                restore.OnRestorePasswordCommand.Execute(null);
-            });
+            var restore = await UI(() => (RestorePasswordViewModel)CurrentPage.BindingContext);
+            await UI(() => restore.NewPassword = restore.ConfirmNewPassword = "Nueva2025");
+            await ExpectAlertAsync(() => restore.OnRestorePasswordCommand.Execute(null), "El código ha expirado");
+            await UI(() => AppHost.HandleLink(used.Link));
+            await ExpectAlertAsync(() => restore.OnRestorePasswordCommand.Execute(null), "Hubo un error al confirmar el cambio de contraseña");
 
-            await WaitFor(() => AlertText() == "El código ha expirado");
             Assert.True((await AppHost.Auth.ReauthenticateUserAsync(email, Password)).result);
+        }
+
+        [Fact]
+        public async Task Offline_the_login_alerts_that_there_is_no_connection_and_signs_nobody_in()
+        {
+            var email = await RegisterUserAsync();
+            await StartAppAsync();
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None);
+            try
+            {
+                await LogInAsync(email, Password);
+
+                await WaitFor(() => AlertText() == AppResources.InternetNoConectionMessage);
+                Assert.False(AppHost.Auth.HasCurrentUser);
+            }
+            finally
+            {
+                Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+            }
         }
 
         [Fact]
