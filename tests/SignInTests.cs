@@ -335,6 +335,21 @@ namespace Caldeno.Tests
         }
 
         [Fact]
+        public async Task A_reset_link_opened_away_from_the_login_page_opens_the_restore_page_when_login_shows_again()
+        {
+            var email = await RegisterUserAsync();
+            await StartAppAsync();
+            Assert.True(await AppHost.Auth.SendResetPasswordAsync(email));
+            var register = await OpenRegisterAsync();
+
+            await UI(() => AppHost.HandleLink(AppHost.Auth.ResetCodes.Last(code => code.Email == email).Link));
+            Assert.IsType<RegisterPage>(await UI(() => CurrentPage));
+            await UI(() => register.OnBackCommand.Execute(null));
+
+            await WaitFor(() => CurrentPage is RestorePasswordPage);
+        }
+
+        [Fact]
         public async Task An_expired_or_already_used_reset_code_is_refused_and_the_password_stays()
         {
             var email = await RegisterUserAsync();
