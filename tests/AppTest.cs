@@ -6,6 +6,7 @@ using Caldeno.Example;
 using LanbeLia.Helpers;
 using LanbeLia.Models;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -24,6 +25,9 @@ namespace Caldeno.Tests
         WebApplication api;
 
         public string BaseUrl { get; private set; }
+
+        /// <summary>The server's in-memory state, for tests that need the catalogue without some rows.</summary>
+        internal ApiStore Store => api.Services.GetRequiredService<ApiStore>();
 
         public async Task InitializeAsync()
         {
