@@ -5,12 +5,10 @@ using Caldeno.Api.Stub;
 using Caldeno.Example;
 using Caldeno.Resx;
 using Caldeno.ViewModels;
-using Caldeno.Views;
 using Caldeno.Views.Navigation;
 using Caldeno.Views.Navigation.Alerts;
 using Caldeno.Views.Navigation.Walkthrough;
 using LanbeLia.Helpers;
-using LanbeLia.Models;
 using Xamarin.Forms;
 using Xunit;
 
