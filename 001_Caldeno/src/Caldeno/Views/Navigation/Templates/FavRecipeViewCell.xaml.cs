@@ -14,22 +14,22 @@ namespace Caldeno.Views.Navigation.Templates;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class FavRecipeViewCell : ViewCell
 {
-	public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(FavoriteItemTemplate));
+	public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(FavRecipeViewCell));
 
 	/// <summary>
 	/// Default commands are created once per static field, so every cell that never binds
 	/// OnFavCommand or OnShareFavCommand shares the same Command instance, and both defaults do
 	/// nothing.
 	/// </summary>
-	public static readonly BindableProperty OnFavCommandProperty = BindableProperty.Create("OnFavCommand", typeof(Command), typeof(FavoriteItemTemplate), new Command(ExecuteFavCommand));
+	public static readonly BindableProperty OnFavCommandProperty = BindableProperty.Create("OnFavCommand", typeof(Command), typeof(FavRecipeViewCell), new Command(ExecuteFavCommand));
 
-	public static readonly BindableProperty OnShareFavCommandProperty = BindableProperty.Create("OnShareFavCommand", typeof(Command), typeof(FavoriteItemTemplate), new Command(ExecuteShareCommand));
+	public static readonly BindableProperty OnShareFavCommandProperty = BindableProperty.Create("OnShareFavCommand", typeof(Command), typeof(FavRecipeViewCell), new Command(ExecuteShareCommand));
 
 	/// <summary>
 	/// The default tap command is a Command&lt;Recipe&gt;, so the XAML tap gesture must pass the
 	/// cell's Recipe binding context as its parameter.
 	/// </summary>
-	public static readonly BindableProperty OnRecipeTapCommandProperty = BindableProperty.Create("OnRecipeTapCommand", typeof(Command), typeof(FavoriteItemTemplate), new Command<Recipe>(ExecuteRecipeTapCommand));
+	public static readonly BindableProperty OnRecipeTapCommandProperty = BindableProperty.Create("OnRecipeTapCommand", typeof(Command), typeof(FavRecipeViewCell), new Command<Recipe>(ExecuteRecipeTapCommand));
 
 	/// <summary>
 	/// Read once when the heart button binds; nothing raises a change notification, so a later
