@@ -82,6 +82,12 @@ namespace Caldeno.Example
                 };
                 ShowShellContent(shell);
             }
+            if (app.MainPage != null)
+            {
+                // As its renderer does, the platform takes the page on, so the page's own alerts
+                // (DisplayAlert) reach the platform as Page.AlertSignalName messages.
+                app.MainPage.IsPlatformEnabled = true;
+            }
             app.MainPage?.SendAppearing();
         }
 
