@@ -61,6 +61,13 @@ namespace Caldeno.Tests
                 await UI(() => Tap(DeleteMark("cena")));
                 await WaitFor(() => alerts.Last != null);
                 Assert.Equal("Quitar Lista Top", alerts.Last.Title);
+                alerts.Last.SetResult(false);
+                var cancelled = alerts.Last;
+                Assert.Equal(2, (await SessionManager.Instance.ListasTop()).SuccessResponse.Data.Count);
+                Assert.Equal(2, await UI(() => info.AllTagsList.Count));
+
+                await UI(() => Tap(DeleteMark("cena")));
+                await WaitFor(() => alerts.Last != cancelled);
                 alerts.Last.SetResult(true);
             }
 
@@ -101,20 +108,27 @@ namespace Caldeno.Tests
                 await SessionManager.Instance.AddTipFavs("1");
                 await SessionManager.Instance.AddTipFavs("2");
             });
-            var info = await OpenYourInfoAsync();
-            await UI(() => info.TabSelectCommand.Execute("4"));
-            await WaitFor(() => info.RecipeListStatus == ListStatus.Completed && info.List.Count == 2);
+            var info = await OpenTipsTabAsync(2);
 
-            await UI(() =>
-            {
-                var grid = (CollectionView)CurrentPage.FindByName("grid");
-                var card = ItemView(grid, info.List.Single(i => i.Tip.Id == "1"));
-                Tap((View)Descendants(card).OfType<Label>().Single(l => l.Text == "ELIMINAR").Parent);
-            });
+            await UI(() => TapDeleteOnTipCard(info, "1"));
 
             await WaitFor(() => info.List.Count == 1 && info.NumberTips == "1");
             Assert.Equal("2", await UI(() => info.List.Single().Tip.Id));
             Assert.Equal("2", (await SessionManager.Instance.TipsFavs()).SuccessResponse.Data.Single().Tip.Id);
+        }
+
+        [Fact]
+        public async Task A_tip_the_server_cannot_remove_stays_and_gives_its_alert()
+        {
+            await StartWithAccountAsync(() => SessionManager.Instance.AddTipFavs("1"));
+            var info = await OpenTipsTabAsync(1);
+            // Removed meanwhile from another phone: the server no longer keeps it.
+            Assert.True((await SessionManager.Instance.RemoveTipFavs(await UI(() => info.List.Single().Tip.IdFavorite))).IsSuccess);
+
+            await UI(() => TapDeleteOnTipCard(info, "1"));
+
+            await CloseAlertAsync("Eliminar tip", "Lo sentimos no se pudo eliminar el tip, por favor intentelo más tarde.");
+            Assert.Equal((1, "1"), await UI(() => (info.List.Count, info.NumberTips)));
         }
 
         static async Task<YourInfoViewModel> OpenYourInfoAsync()
@@ -123,12 +137,31 @@ namespace Caldeno.Tests
             return await UI(() => (YourInfoViewModel)page.BindingContext);
         }
 
+        static async Task<YourInfoViewModel> OpenTipsTabAsync(int tips)
+        {
+            var info = await OpenYourInfoAsync();
+            await UI(() => info.TabSelectCommand.Execute("4"));
+            await WaitFor(() => info.RecipeListStatus == ListStatus.Completed && info.List.Count == tips && !info.List[0].IsRecipe);
+            return info;
+        }
+
+        /// <summary>
+        /// "ELIMINAR" on the card the grid shows for the tip.
+        /// </summary>
+        static void TapDeleteOnTipCard(YourInfoViewModel info, string tipId)
+        {
+            var grid = (CollectionView)CurrentPage.FindByName("grid");
+            var card = ItemView(grid, info.List.Single(i => i.Tip.Id == tipId));
+            Tap((View)Descendants(card).OfType<Label>().Single(l => l.Text == "ELIMINAR").Parent);
+        }
+
         static async Task<YourInfoViewModel> OpenListsTabAsync(int lists)
         {
             var info = await OpenYourInfoAsync();
             await WaitFor(() => info.RecipeListStatus == ListStatus.Completed || info.RecipeListStatus == ListStatus.Empty);
             await UI(() => info.TabSelectCommand.Execute("2"));
-            await WaitFor(() => info.ShowLists && info.TopsList1.Count + info.TopsList2.Count == lists);
+            // The chips are rebuilt in the background until the first load has finished.
+            await WaitFor(() => info.ShowLists && info.TopsList1.Count + info.TopsList2.Count == lists && !info.IsloadingListsTops);
             return info;
         }
 
