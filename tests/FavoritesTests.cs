@@ -29,7 +29,7 @@ namespace Caldeno.Tests
 
             var page = await GoToAsync<FavoritesPage>("//favorites");
             var favs = await UI(() => (FavoritesViewModel)page.BindingContext);
-            await WaitFor(() => favs.List.Count == 3 && favs.AllTagsList.Count == 1);
+            await WaitFor(() => favs.List.Count == 3 && favs.AllTagsList.Count == 1 && !favs.IsLoading);
             Assert.Equal(new[] { "20", "21", "22" }, await UI(() => favs.List.Select(r => r.Id).OrderBy(id => id).ToArray()));
 
             await UI(() => favs.OnShowFavListsCommand.Execute(null));

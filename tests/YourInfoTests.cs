@@ -29,7 +29,9 @@ namespace Caldeno.Tests
 
             var info = await OpenYourInfoAsync();
             await WaitFor(() => info.UserName == "Ana" && info.NumberLists == "1" && info.NumberFavs == "2" && info.NumberTips == "1");
-            await WaitFor(() => info.RecipeListStatus == ListStatus.Completed);
+            // A tab chosen before the first load is over keeps the "para ti" recipes (the lists
+            // tab waits for no load already running), so the user's tap comes after it.
+            await WaitFor(() => info.RecipeListStatus == ListStatus.Completed && !info.IsloadingListsTops);
             Assert.True(await UI(() => info.List.Count > 0 && info.List.All(i => i.IsRecipe)));
 
             await UI(() => info.TabSelectCommand.Execute("2"));
