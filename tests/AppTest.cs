@@ -6,6 +6,7 @@ using Caldeno.Example;
 using LanbeLia.Helpers;
 using LanbeLia.Models;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -25,9 +26,26 @@ namespace Caldeno.Tests
 
         public string BaseUrl { get; private set; }
 
+        /// <summary>The server's in-memory state, for tests that need the catalogue without some rows.</summary>
+        internal ApiStore Store => api.Services.GetRequiredService<ApiStore>();
+
+        /// <summary>
+        /// While true the server answers every request with 503, as a server that is down.
+        /// </summary>
+        public bool Down { get; set; }
+
         public async Task InitializeAsync()
         {
             api = ApiServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            api.Use(async (context, next) =>
+            {
+                if (Down)
+                {
+                    context.Response.StatusCode = 503;
+                    return;
+                }
+                await next();
+            });
             await api.StartAsync();
             BaseUrl = api.Urls.First();
         }
@@ -68,6 +86,10 @@ namespace Caldeno.Tests
             Preferences.Clear();
             SecureStorage.RemoveAll();
             AppHost.Auth.LogOut();
+            // The host's address and platform are set before a signed-in user is stored, as
+            // SessionManager reads both when it is first used.
+            LanbeLia.Helpers.Constants.ApiEndPoint = Api.BaseUrl;
+            DeviceStandIn.Platform.Init("Shapes_Experimental");
             signedIn?.Invoke();
             var app = await AppHost.StartAsync(Api.BaseUrl);
             await WaitFor(() => Shell.Current?.CurrentPage != null);
