@@ -102,12 +102,6 @@ namespace Caldeno.Tests
         protected async Task<string> StartAsMemberAsync()
         {
             var email = await RegisterUserAsync();
-            if (AppHost.MainThread == null)
-            {
-                // Storing the sign-in needs the platform and the app's REST address, which the
-                // first start sets up.
-                await StartAppAsync();
-            }
             await StartAppAsync(() =>
             {
                 var login = AppHost.Auth.SignInAsync(FirebaseSignInMethod.EmailAndPassword, email, Password).Result;
