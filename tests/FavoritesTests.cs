@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Caldeno.Models;
 using Caldeno.ViewModels;
 using Caldeno.Views.Navigation;
 using Caldeno.Views.Navigation.Alerts;
