@@ -1,5 +1,8 @@
 using System.Threading.Tasks;
 using Caldeno.Example;
+using Caldeno.ViewModels;
+using Caldeno.Views.Navigation;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Caldeno.Tests
@@ -50,6 +53,27 @@ namespace Caldeno.Tests
 
             Assert.Empty(AppHost.Geofence.Regions);
             Assert.Equal(before, AppHost.LocalNotification.Shown.Count);
+        }
+
+        [Fact]
+        public async Task Quick_taps_on_the_photo_in_tu_info_send_the_hidden_test_notification()
+        {
+            AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "true");
+            await StartAsMemberAsync();
+            await WaitFor(() => AppHost.Geofence.Regions.ContainsKey("3"));
+            await UI(() => Shell.Current.GoToAsync("//profile"));
+            await WaitFor(() => Shell.Current.CurrentPage is YourInfoPage);
+            var info = await UI(() => (YourInfoViewModel)Shell.Current.CurrentPage.BindingContext);
+            var before = AppHost.LocalNotification.Shown.Count;
+
+            // Ten quick taps; one more when the first comes over a second after the last tap seen.
+            for (int i = 0; i < 11 && AppHost.LocalNotification.Shown.Count == before; i++)
+            {
+                await UI(() => info.TapOnImageCommand.Execute(null));
+            }
+
+            Assert.Equal(before + 1, AppHost.LocalNotification.Shown.Count);
+            AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "false");
         }
     }
 }

@@ -56,6 +56,27 @@ namespace Caldeno.Tests
         }
 
         [Fact]
+        public async Task A_tapped_push_opens_the_section_its_category_names()
+        {
+            await StartAsMemberAsync();
+            var sections = new (string Category, string Route, System.Type Page)[]
+            {
+                ("5", "//favorites", typeof(FavoritesPage)),
+                ("6", "//mytastes", typeof(MisGustosPage)),
+                ("7", "//suggest", typeof(WizardPage)),
+                ("8", "//profile", typeof(YourInfoPage)),
+                ("13", "//cofig", typeof(SettingsPage)),
+                ("1", "//home", typeof(HomePage))
+            };
+
+            foreach (var section in sections)
+            {
+                await UI(() => AppHost.Push.OpenNotification(new Dictionary<string, object> { ["category"] = section.Category }));
+                await WaitFor(() => Location() == section.Route && section.Page.IsInstanceOfType(Shell.Current.CurrentPage));
+            }
+        }
+
+        [Fact]
         public async Task A_guests_push_does_nothing()
         {
             await StartAppAsync();
