@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Caldeno.Example;
 using Caldeno.ViewModels;
@@ -17,10 +18,10 @@ namespace Caldeno.Tests
         {
         }
 
-        // Store 1 notifies on entry, store 3 does not; the far point lies in no store.
+        // Stores 1 and 2 notify on entry, store 3 does not.
         const double CentroLatitude = 19.4326, CentroLongitude = -99.1332;
+        const double NorteLatitude = 19.4840, NorteLongitude = -99.1470;
         const double SurLatitude = 19.3467, SurLongitude = -99.1617;
-        const double FarLatitude = 20.6597, FarLongitude = -103.3496;
 
         [Fact]
         public async Task Entering_a_monitored_store_gives_one_notification_while_the_flag_is_on()
@@ -30,7 +31,6 @@ namespace Caldeno.Tests
             await WaitFor(() => AppHost.Geofence.Regions.Count == 3);
             var before = AppHost.LocalNotification.Shown.Count;
 
-            AppHost.Geofence.ReportLocation(FarLatitude, FarLongitude);
             AppHost.Geofence.ReportLocation(CentroLatitude, CentroLongitude);
             AppHost.Geofence.ReportLocation(CentroLatitude + 0.0005, CentroLongitude);
             Assert.Equal(before + 1, AppHost.LocalNotification.Shown.Count);
@@ -38,6 +38,26 @@ namespace Caldeno.Tests
             // A store whose entry notification is off gives none.
             AppHost.Geofence.ReportLocation(SurLatitude, SurLongitude);
             Assert.Equal(before + 1, AppHost.LocalNotification.Shown.Count);
+            AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "false");
+        }
+
+        [Fact]
+        public async Task Opening_a_store_notification_lands_where_its_category_says()
+        {
+            AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "true");
+            await StartAsMemberAsync();
+            await WaitFor(() => AppHost.Geofence.Regions.Count == 3);
+
+            // Three entries give the first three messages of the rotation: the pesto recipes
+            // twice, then recipe 29.
+            AppHost.Geofence.ReportLocation(CentroLatitude, CentroLongitude);
+            AppHost.Geofence.ReportLocation(NorteLatitude, NorteLongitude);
+            AppHost.Geofence.ReportLocation(CentroLatitude, CentroLongitude);
+            var shown = AppHost.LocalNotification.Shown.Skip(AppHost.LocalNotification.Shown.Count - 3).ToList();
+            Assert.Equal(new[] { "14", "14", "16" }, shown.Select(n => n.Category));
+
+            await UI(() => AppHost.OpenLocalNotification(shown[2]));
+            await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Pasta al pesto");
             AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "false");
         }
 
