@@ -18,6 +18,7 @@ namespace Caldeno.ViewModels
         public RecipesByTagViewModel(string tag)
         {
             _tag = tag;
+            OnRecipeTapCommand = new Command<Recipe>(ExecuteRecipeTapCommand);
             RemainingItemsThresholdReachedCommand = new Command(ExecuteRemainingItemsThresholdReachedCommand);
             RefreshCommand = new Command(ExecuteRefreshCommand);
 
