@@ -53,6 +53,15 @@ namespace Caldeno.Example
             if (app.MainPage is Shell shell)
             {
                 shell.Navigated += (sender, e) => ShowShellContent(shell);
+                // Shell raises Navigated for another item only once that item's page exists, so
+                // the page is created as soon as the item becomes current.
+                shell.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Shell.CurrentItem))
+                    {
+                        ShowShellContent(shell);
+                    }
+                };
                 ShowShellContent(shell);
             }
             app.MainPage?.SendAppearing();

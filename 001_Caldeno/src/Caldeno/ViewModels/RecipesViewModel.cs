@@ -1013,12 +1013,13 @@ namespace Caldeno.ViewModels
                                            {
                                                OnPropertyChanged(nameof(SelectedCatText));
                                                CatsLisStatus = Categories?.Count > 0 ? ListStatus.Success : ListStatus.NoData;
-                                           });
 
-                                           // Recipes are loaded only after categories, because the
-                                           // selected sub-category URL decides between the full
-                                           // list and the filtered one.
-                                           LoadRecipes();
+                                               // Recipes are loaded only after categories, because the
+                                               // selected sub-category URL decides between the full
+                                               // list and the filtered one; queued after the adds, so
+                                               // the categories are in place.
+                                               LoadRecipes();
+                                           });
                                        }
                                    },
                         new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(30)).Token
