@@ -1,7 +1,12 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Web;
+using Caldeno.Services.Stub;
 using DeviceStandIn;
+using LanbeLia.Helpers;
+using LanbeLia.Services;
+using LanbeLia.Services.Geofence;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -17,6 +22,15 @@ namespace Caldeno.Example
 
         public static MainThread MainThread => Platform.MainThread;
 
+        // The platform services, as the Android part provides them; they live for the process.
+        public static AuthFirebaseManagerStandIn Auth { get; } = new AuthFirebaseManagerStandIn();
+        public static DBFirebaseManagerStandIn Database { get; } = new DBFirebaseManagerStandIn();
+        public static RemoteConfigManagerStandIn RemoteConfig { get; } = new RemoteConfigManagerStandIn();
+        public static GoogleManagerStandIn Google { get; } = new GoogleManagerStandIn();
+        public static FacebookManagerStandIn Facebook { get; } = new FacebookManagerStandIn();
+        public static AppleManagerStandIn Apple { get; } = new AppleManagerStandIn();
+        public static LocalNotificationStandIn LocalNotification { get; } = new LocalNotificationStandIn();
+
         /// <summary>
         /// Starts the app on the main thread and returns once it is loaded and started. The app's
         /// REST calls go to apiEndPoint when one is given.
@@ -28,6 +42,13 @@ namespace Caldeno.Example
                 LanbeLia.Helpers.Constants.ApiEndPoint = apiEndPoint;
             }
             Platform.Init("Shapes_Experimental");
+            DependencyService.RegisterSingleton<IAuthFirebaseManager>(Auth);
+            DependencyService.RegisterSingleton<IDBFirebaseManager>(Database);
+            DependencyService.RegisterSingleton<IRemoteConfigManager>(RemoteConfig);
+            DependencyService.RegisterSingleton<IGoogleManager>(Google);
+            DependencyService.RegisterSingleton<IFacebookManager>(Facebook);
+            DependencyService.RegisterSingleton<IAppleManager>(Apple);
+            DependencyService.RegisterSingleton<ILocalNotification>(LocalNotification);
             return MainThread.InvokeAsync(() =>
             {
                 var app = new App();
@@ -92,6 +113,23 @@ namespace Caldeno.Example
                 var shell = App?.MainPage as Shell;
                 var modal = shell?.Navigation.ModalStack.LastOrDefault();
                 return modal ?? shell?.CurrentPage ?? App?.MainPage;
+            }
+        }
+
+        /// <summary>
+        /// What MainActivity's GetDynamicLinkOnCompleteListerner does with the link the app was
+        /// opened with: a password-reset link (mode=resetPassword with an oobCode) sets the reset
+        /// flag and code, then asks the app to open the change-password page. Runs on the main
+        /// thread.
+        /// </summary>
+        public static void HandleLink(string link)
+        {
+            var query = HttpUtility.ParseQueryString(new Uri(link).Query);
+            if (query["mode"] == "resetPassword" && query["oobCode"] != null)
+            {
+                AppMobileSettings.ResetPassword = true;
+                AppMobileSettings.ResetPassordCode = query["oobCode"];
+                App.GoToChangePassword();
             }
         }
 
