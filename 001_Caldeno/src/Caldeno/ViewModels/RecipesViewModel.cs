@@ -76,6 +76,9 @@ namespace Caldeno.ViewModels
                 OnPropertyChanged(nameof(SelectedCatText));
                 await LoadDataAsync();
             }
+
+            // The first appearance belongs to the load the constructor started.
+            _isFirstTimeLoading = false;
         }
 
         public override void OnDisappearing()
@@ -990,16 +993,15 @@ namespace Caldeno.ViewModels
                                            {
                                            }
 
-                                           // This reads Categories on the worker thread while the
-                                           // queued Adds may still be pending, so the scroll can
-                                           // be missed for categories that are not added yet.
-                                           if (Categories.Any(c => c.IsSelected))
+                                           // Read on the main thread, after the queued Adds: the
+                                           // worker reading the list while they run would throw.
+                                           Device.BeginInvokeOnMainThread(() =>
                                            {
-                                               Device.BeginInvokeOnMainThread(() =>
+                                               if (Categories.Any(c => c.IsSelected))
                                                {
                                                    ScrollToCatgegory?.Invoke(Categories.FirstOrDefault(c => c.IsSelected), ScrollToPosition.MakeVisible, false);
-                                               });
-                                           }
+                                               }
+                                           });
 
                                            // The pending request is consumed once the categories
                                            // are built, so the next appearance does not apply it
@@ -1121,7 +1123,6 @@ namespace Caldeno.ViewModels
                 }
 
                 // Reset runs as soon as the async calls are dispatched, not when they complete.
-                _isFirstTimeLoading = false;
                 _loadingData = false;
             });
         }
