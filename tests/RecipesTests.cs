@@ -64,6 +64,31 @@ namespace Caldeno.Tests
             return ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
         }
 
+        /// <summary>
+        /// The card the list's item template makes for the item, in the list as the platform puts it.
+        /// </summary>
+        static View Card(ItemsView list, object item)
+        {
+            var card = (View)list.ItemTemplate.CreateContent();
+            card.BindingContext = item;
+            card.Parent = list;
+            return card;
+        }
+
+        static TapGestureRecognizer Tap(Element element) =>
+            (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault()
+            ?? ((IElementController)element).LogicalChildren.Select(Tap).FirstOrDefault(t => t != null);
+
+        /// <summary>
+        /// Taps the card of the item in the page's list, or in the list of that name.
+        /// </summary>
+        static Task TapCardAsync(object item, string listName = null) => UI(() =>
+        {
+            var list = listName == null ? Find<CollectionView>(CurrentPage) : CurrentPage.FindByName<CollectionView>(listName);
+            var tap = Tap(Card(list, item));
+            tap.Command.Execute(tap.CommandParameter);
+        });
+
         static Task TapTabAsync(string tabId) =>
             UI(() => ((TabBarViewModel)Find<TabBarView>(CurrentPage).BindingContext).TapOnTabIten.Execute(tabId));
 
@@ -78,7 +103,7 @@ namespace Caldeno.Tests
 
         async Task<RecipeDetailsViewModel> OpenDetailsAsync(RecipesViewModel catalogue, string name)
         {
-            await UI(() => catalogue.OnRecipeTapCommand.Execute(catalogue.Recipes.First(r => r.Name == name)));
+            await TapCardAsync(await UI(() => catalogue.Recipes.First(r => r.Name == name)));
             await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == name);
             var vm = await UI(() => (RecipeDetailsViewModel)CurrentPage.BindingContext);
             // The related recipes are the last thing the page asks the server for.
@@ -116,12 +141,7 @@ namespace Caldeno.Tests
             await EnterAsGuestAsync();
             var vm = await OpenCatalogueAsync();
 
-            var heart = await UI(() =>
-            {
-                var card = (RecipeGridTemplate)Find<CollectionView>(CurrentPage).ItemTemplate.CreateContent();
-                card.BindingContext = vm.Recipes.First();
-                return Find<ImageButton>(card);
-            });
+            var heart = await UI(() => Find<ImageButton>(Card(Find<CollectionView>(CurrentPage), vm.Recipes.First())));
 
             Assert.False(await UI(() => heart.IsVisible));
         }
@@ -132,7 +152,7 @@ namespace Caldeno.Tests
             await EnterAsGuestAsync();
             var vm = await OpenCatalogueAsync();
 
-            await UI(() => vm.OnSelCatCommand.Execute(vm.Categories.First()));
+            await TapCardAsync(await UI(() => vm.Categories.First()), "cats");
             await WaitFor(() => Popup<SelectRecipeCategoryPopupPage>() != null);
             var picker = await UI(() => (SelectRecipeCategoryPopupViewModel)Popup<SelectRecipeCategoryPopupPage>().BindingContext);
             Assert.Equal("TIPOS DE RECETAS", await UI(() => picker.SelectedCat.Name));
@@ -179,7 +199,7 @@ namespace Caldeno.Tests
             await WaitFor(() => vm.RecipesLisStatus == ListStatus.HasItems);
             Assert.Equal(new[] { "Ensalada caprese con pesto", "Pollo al pesto", "Pasta al pesto" }, await UI(() => Names(vm.Recipes)));
 
-            await UI(() => vm.OnRecipeTapCommand.Execute(vm.Recipes.First()));
+            await TapCardAsync(await UI(() => vm.Recipes.First()));
             await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Ensalada caprese con pesto");
         }
 
@@ -213,7 +233,7 @@ namespace Caldeno.Tests
             await WaitFor(() => vm.RemainingItemsThreshold == -1 && !vm.ShowLoadingMore);
             Assert.Equal(3, await UI(() => vm.Recipes.Count));
 
-            await UI(() => vm.OnRecipeTapCommand.Execute(vm.Recipes.Last()));
+            await TapCardAsync(await UI(() => vm.Recipes.Last()));
             await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Pasta al pesto");
         }
 
@@ -341,13 +361,16 @@ namespace Caldeno.Tests
             var vm = await OpenCatalogueAsync();
             var recipe = await UI(() => vm.Recipes.First(r => r.Name == "Flan napolitano"));
 
-            await UI(() => vm.OnFavoriteCommand.Execute(recipe));
+            var heart = await UI(() => Find<ImageButton>(Card(Find<CollectionView>(CurrentPage), recipe)));
+            Assert.True(await UI(() => heart.IsVisible));
+
+            await UI(() => ((IButtonController)heart).SendClicked());
             await WaitFor(() => recipe.IsFavorite && recipe.FavoriteId != "-1");
             Assert.Contains(await UI(() => App.Favs.ToList()), r => r.Id == recipe.Id);
             var favs = await SessionManager.Instance.Favoritos();
             Assert.Contains(favs.SuccessResponse.Data, f => f.Receta.Id == recipe.Id);
 
-            await UI(() => vm.OnFavoriteCommand.Execute(recipe));
+            await UI(() => ((IButtonController)heart).SendClicked());
             await WaitFor(() => !recipe.IsFavorite && !App.Favs.Any(r => r.Id == recipe.Id));
             favs = await SessionManager.Instance.Favoritos();
             Assert.DoesNotContain(favs.SuccessResponse.Data, f => f.Receta.Id == recipe.Id);
