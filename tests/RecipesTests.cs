@@ -8,7 +8,6 @@ using Caldeno.Resx;
 using Caldeno.ViewModels;
 using Caldeno.Views.Navigation;
 using Caldeno.Views.Navigation.Alerts;
-using Caldeno.Views.Navigation.Templates;
 using LanbeLia.Models;
 using LanbeLia.Services;
 using Plugin.FirebasePushNotification;
