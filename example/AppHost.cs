@@ -73,17 +73,20 @@ namespace Caldeno.Example
         {
             if (app.MainPage is Shell shell)
             {
-                shell.Navigated += (sender, e) => ShowShellContent(shell);
-                // Shell raises Navigated for another item only once that item's page exists, so
-                // the page is created as soon as the item becomes current.
                 shell.PropertyChanged += (sender, e) =>
                 {
-                    if (e.PropertyName == nameof(Shell.CurrentItem))
+                    if (e.PropertyName == nameof(Shell.CurrentState))
                     {
                         ShowShellContent(shell);
                     }
                 };
                 ShowShellContent(shell);
+            }
+            if (app.MainPage != null)
+            {
+                // As its renderer does, the platform takes the page on, so the page's own alerts
+                // (DisplayAlert) reach the platform as Page.AlertSignalName messages.
+                app.MainPage.IsPlatformEnabled = true;
             }
             app.MainPage?.SendAppearing();
         }
