@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Caldeno.Example;
 using Caldeno.Models;
@@ -117,21 +118,39 @@ namespace Caldeno.Tests
         [Fact]
         public async Task The_catalogue_shows_the_servers_first_page_and_loads_the_next()
         {
-            await EnterAsGuestAsync();
-            var vm = await OpenCatalogueAsync();
+            // The server's catalogue grows past one page of 20 with older recipes.
+            var catalog = Api.Store.Catalog;
+            var older = Enumerable.Range(1, 9).Select(i =>
+            {
+                var recipe = (JsonObject)catalog.Recipes.Last().DeepClone();
+                recipe["id"] = (900 + i).ToString();
+                recipe["nombre"] = $"Botana {i}";
+                recipe["created_on"] = $"2023-01-{10 - i:00} 12:00:00";
+                return recipe;
+            }).ToList();
+            catalog.Recipes.AddRange(older);
+            try
+            {
+                await EnterAsGuestAsync();
+                var vm = await OpenCatalogueAsync();
 
-            Assert.Equal(20, await UI(() => vm.Recipes.Count));
-            Assert.Equal("Ensalada caprese con pesto", await UI(() => vm.Recipes.First().Name));
-            Assert.Equal(new[] { "TIPOS DE RECETAS", "SALSAS", "MARCAS" }, await UI(() => vm.Categories.Select(c => c.Name).ToArray()));
+                Assert.Equal(20, await UI(() => vm.Recipes.Count));
+                Assert.Equal("Ensalada caprese con pesto", await UI(() => vm.Recipes.First().Name));
+                Assert.Equal(new[] { "TIPOS DE RECETAS", "SALSAS", "MARCAS" }, await UI(() => vm.Categories.Select(c => c.Name).ToArray()));
 
-            await UI(() => vm.LoadMoreCommand.Execute(null));
-            await WaitFor(() => vm.Recipes.Count == 21 && !vm.ShowLoadingMore);
-            Assert.Equal("Guacamole con totopos", await UI(() => vm.Recipes.Last().Name));
+                await UI(() => vm.LoadMoreCommand.Execute(null));
+                await WaitFor(() => vm.Recipes.Count == 21 && !vm.ShowLoadingMore);
+                Assert.Equal("Botana 9", await UI(() => vm.Recipes.Last().Name));
 
-            // The third page is empty: the list ends and keeps what it has.
-            await UI(() => vm.LoadMoreCommand.Execute(null));
-            await WaitFor(() => vm.RemainingItemsThreshold == -1 && !vm.ShowLoadingMore);
-            Assert.Equal(21, await UI(() => vm.Recipes.Count));
+                // The third page is empty: the list ends and keeps what it has.
+                await UI(() => vm.LoadMoreCommand.Execute(null));
+                await WaitFor(() => vm.RemainingItemsThreshold == -1 && !vm.ShowLoadingMore);
+                Assert.Equal(21, await UI(() => vm.Recipes.Count));
+            }
+            finally
+            {
+                older.ForEach(r => catalog.Recipes.Remove(r));
+            }
         }
 
         [Fact]
@@ -165,7 +184,7 @@ namespace Caldeno.Tests
             Assert.Equal("SALSAS / Pesto", await UI(() => vm.SelectedCatText));
 
             await UI(() => vm.OnClearFilterCommand.Execute(null));
-            await WaitFor(() => vm.Recipes.Count == 20 && vm.RecipesLisStatus == ListStatus.HasItems);
+            await WaitFor(() => vm.Recipes.Count == 12 && vm.RecipesLisStatus == ListStatus.HasItems);
             Assert.Equal("", await UI(() => vm.SelectedCatText));
         }
 
@@ -408,15 +427,15 @@ namespace Caldeno.Tests
             await WaitFor(() => Popup<SelectOrAddTopPopupPage>() == null && App.Favs.Any(r => r.Name == "Arroz rojo"));
             await UI(() => Shell.Current.Navigation.PopAsync());
 
-            top = await OpenTopPopupAsync("Esquites");
+            top = await OpenTopPopupAsync("Hot cakes de avena");
             await UI(() => top.OnSaveCommand.Execute(null));
-            await WaitFor(() => Popup<SelectOrAddTopPopupPage>() == null && App.Favs.Any(r => r.Name == "Esquites"));
+            await WaitFor(() => Popup<SelectOrAddTopPopupPage>() == null && App.Favs.Any(r => r.Name == "Hot cakes de avena"));
 
             var lists = await SessionManager.Instance.ListasTop();
             var domingos = Assert.Single(lists.SuccessResponse.Data);
             Assert.Equal(new[] { "Arroz rojo", "Carne en su jugo" }, domingos.Favoritos.Select(f => f.Receta.Nombre).OrderBy(n => n).ToArray());
             var favs = await SessionManager.Instance.Favoritos();
-            Assert.Contains(favs.SuccessResponse.Data, f => f.Receta.Nombre == "Esquites");
+            Assert.Contains(favs.SuccessResponse.Data, f => f.Receta.Nombre == "Hot cakes de avena");
         }
 
         [Fact]
@@ -425,7 +444,7 @@ namespace Caldeno.Tests
             await EnterAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
             var created = await SessionManager.Instance.CrearListaTop("Fiestas");
-            var details = await OpenDetailsAsync(catalogue, "Sikil pak");
+            var details = await OpenDetailsAsync(catalogue, "Pollo a la naranja");
             await UI(() => details.OnFavoriteCommand.Execute(null));
             await WaitFor(() => Popup<SelectOrAddTopPopupPage>() != null);
             var top = await UI(() => (SelectOrAddListTopViewModel)Popup<SelectOrAddTopPopupPage>().BindingContext);
@@ -440,7 +459,7 @@ namespace Caldeno.Tests
 
             await WaitFor(() => Popup<AlertPage>() != null);
             Assert.Equal("Favorito", await UI(() => ((AlertViewModel)Popup<AlertPage>().BindingContext).Title));
-            Assert.DoesNotContain(await UI(() => App.Favs.ToList()), r => r.Name == "Sikil pak");
+            Assert.DoesNotContain(await UI(() => App.Favs.ToList()), r => r.Name == "Pollo a la naranja");
         }
 
         [Fact]
