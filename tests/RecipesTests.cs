@@ -82,10 +82,12 @@ namespace Caldeno.Tests
         /// <summary>
         /// Taps the card of the item in the page's list, or in the list of that name.
         /// </summary>
-        static Task TapCardAsync(object item, string listName = null) => UI(() =>
+        static Task TapCardAsync(object item, string listName = null) =>
+            TapCardAsync(item, () => listName == null ? Find<CollectionView>(CurrentPage) : CurrentPage.FindByName<CollectionView>(listName));
+
+        static Task TapCardAsync(object item, Func<ItemsView> list) => UI(() =>
         {
-            var list = listName == null ? Find<CollectionView>(CurrentPage) : CurrentPage.FindByName<CollectionView>(listName);
-            var tap = Tap(Card(list, item));
+            var tap = Tap(Card(list(), item));
             tap.Command.Execute(tap.CommandParameter);
         });
 
@@ -151,6 +153,26 @@ namespace Caldeno.Tests
             {
                 older.ForEach(r => catalog.Recipes.Remove(r));
             }
+        }
+
+        [Fact]
+        public async Task A_tip_under_the_catalogue_opens_its_details()
+        {
+            await EnterAsGuestAsync();
+            var vm = await OpenCatalogueAsync();
+            await WaitFor(() => vm.Tips.Count > 0);
+            var tip = await UI(() => vm.Tips.First());
+
+            await TapCardAsync(tip, () =>
+            {
+                // The list's footer, where the platform puts it: in the list.
+                var list = Find<CollectionView>(CurrentPage);
+                var footer = (View)list.Footer;
+                footer.Parent = footer.Parent ?? list;
+                return Find<CarouselView>(footer);
+            });
+
+            await WaitFor(() => CurrentPage is TipDetailsPage page && ((TipDetailsViewModel)page.BindingContext).Tip?.Id == tip.Id);
         }
 
         [Fact]
