@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
-using Caldeno.Example;
 using Caldeno.Models;
 using Caldeno.Resx;
 using Caldeno.ViewModels;
 using Caldeno.Views.Navigation;
 using Caldeno.Views.Navigation.Alerts;
-using LanbeLia.Models;
 using LanbeLia.Services;
 using Plugin.FirebasePushNotification;
 using Rg.Plugins.Popup.Services;
@@ -35,24 +33,6 @@ namespace Caldeno.Tests
             await StartAppAsync();
             await UI(() => ((LoginViewModel)CurrentPage.BindingContext).OnLoginGuestCommand.Execute(null));
             await WaitFor(() => Application.Current.MainPage is AppShellGuest && CurrentPage is HomePage);
-        }
-
-        /// <summary>
-        /// A new member, signed up at the sign-in service; the app finishes the sign-in as its
-        /// login page does once the walkthrough and the tastes quiz are behind the member.
-        /// </summary>
-        async Task EnterAsMemberAsync()
-        {
-            await StartAppAsync();
-            var email = $"socio{Guid.NewGuid():N}@correo.example";
-            var signIn = await AppHost.Auth.SignInAsync(FirebaseSignInMethod.Register, email, "Secreta123");
-            Assert.True(signIn.SuccessfullLogin);
-            await UI(async () =>
-            {
-                App.SaveLoginInfo(signIn);
-                await App.LogIn();
-            });
-            await WaitFor(() => Application.Current.MainPage is AppShell && CurrentPage is HomePage);
         }
 
         static T Find<T>(Element root) where T : Element
@@ -296,7 +276,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_recipe_push_opens_the_details_by_id()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
 
             await UI(() => ((FirebasePushNotificationImplementation)CrossFirebasePushNotification.Current).OpenNotification(new Dictionary<string, object>
             {
@@ -312,7 +292,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_member_rates_a_recipe_and_the_server_averages_it()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
             var vm = await OpenDetailsAsync(catalogue, "Sopa de tortilla");
             var recipe = await UI(() => catalogue.Recipes.First(r => r.Name == "Sopa de tortilla"));
@@ -335,7 +315,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_rating_the_server_refuses_puts_the_stars_back()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
             var vm = await OpenDetailsAsync(catalogue, "Arroz rojo");
             var recipe = await UI(() => catalogue.Recipes.First(r => r.Name == "Arroz rojo"));
@@ -371,7 +351,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_members_comment_shows_with_the_thank_you_alert_and_blank_text_is_ignored()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var vm = await OpenDetailsAsync(await OpenCatalogueAsync(), "Chilaquiles verdes");
             var before = await UI(() => vm.Comments.Count);
 
@@ -397,7 +377,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task The_heart_keeps_and_drops_a_favourite_on_the_server_and_in_the_app()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var vm = await OpenCatalogueAsync();
             var recipe = await UI(() => vm.Recipes.First(r => r.Name == "Flan napolitano"));
 
@@ -419,7 +399,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task A_recipe_goes_into_a_new_top_list_an_existing_one_or_the_plain_favourites()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
 
             async Task<SelectOrAddListTopViewModel> OpenTopPopupAsync(string name)
@@ -463,7 +443,7 @@ namespace Caldeno.Tests
         [Fact]
         public async Task Adding_to_a_top_list_gone_from_the_server_shows_an_error()
         {
-            await EnterAsMemberAsync();
+            await StartAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
             var created = await SessionManager.Instance.CrearListaTop("Fiestas");
             var details = await OpenDetailsAsync(catalogue, "Pollo a la naranja");
