@@ -56,6 +56,10 @@ namespace Caldeno.Tests
             var shown = AppHost.LocalNotification.Shown.Skip(AppHost.LocalNotification.Shown.Count - 3).ToList();
             Assert.Equal(new[] { "14", "14", "16" }, shown.Select(n => n.Category));
 
+            await UI(() => AppHost.OpenLocalNotification(shown[0]));
+            await WaitFor(() => Shell.Current.CurrentPage is RecipesPage page && page.BindingContext is RecipesViewModel vm
+                && vm.SelectedCatText == "SALSAS / Pesto" && vm.Recipes.Count == 3 && vm.Recipes.All(r => r.Name.Contains("pesto")));
+
             await UI(() => AppHost.OpenLocalNotification(shown[2]));
             await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Pasta al pesto");
             AppHost.RemoteConfig.SetValue("enable_geofence_pesto", "false");

@@ -61,6 +61,7 @@ namespace Caldeno.Tests
             await StartAsMemberAsync();
             var sections = new (string Category, string Route, System.Type Page)[]
             {
+                ("3", "//recipes", typeof(RecipesPage)),
                 ("5", "//favorites", typeof(FavoritesPage)),
                 ("6", "//mytastes", typeof(MisGustosPage)),
                 ("7", "//suggest", typeof(WizardPage)),
