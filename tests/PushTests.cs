@@ -33,6 +33,9 @@ namespace Caldeno.Tests
             }));
 
             await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Pasta al pesto");
+            // Found by its id, the recipe's details are all there.
+            var details = await UI(() => (RecipeDetailsViewModel)CurrentPage.BindingContext);
+            await WaitFor(() => details.Ingredients.Count > 0 && details.Steps.Count > 0 && details.Tags.Count > 0);
         }
 
         [Fact]

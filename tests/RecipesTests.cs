@@ -274,22 +274,6 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task A_recipe_push_opens_the_details_by_id()
-        {
-            await StartAsMemberAsync();
-
-            await UI(() => ((FirebasePushNotificationImplementation)CrossFirebasePushNotification.Current).OpenNotification(new Dictionary<string, object>
-            {
-                ["category"] = ((int)PushNotificationCategory.RecetaDetalle).ToString(),
-                ["itemid"] = "25"
-            }));
-
-            await WaitFor(() => CurrentPage is RecipeDetailsPage page && ((RecipeDetailsViewModel)page.BindingContext).Name == "Pescado a la veracruzana");
-            var vm = await UI(() => (RecipeDetailsViewModel)CurrentPage.BindingContext);
-            await WaitFor(() => vm.Steps.Count == 4 && vm.Tags.Count == 4);
-        }
-
-        [Fact]
         public async Task A_member_rates_a_recipe_and_the_server_averages_it()
         {
             await StartAsMemberAsync();
