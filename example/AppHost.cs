@@ -32,6 +32,7 @@ namespace Caldeno.Example
         public static FacebookManagerStandIn Facebook { get; } = new FacebookManagerStandIn();
         public static AppleManagerStandIn Apple { get; } = new AppleManagerStandIn();
         public static LocalNotificationStandIn LocalNotification { get; } = new LocalNotificationStandIn();
+        public static PushNotificationServiceStandIn NotificationCenter { get; } = new PushNotificationServiceStandIn();
 
         /// <summary>
         /// Starts the app on the main thread and returns once it is loaded and started. The app's
@@ -51,6 +52,7 @@ namespace Caldeno.Example
             DependencyService.RegisterSingleton<IFacebookManager>(Facebook);
             DependencyService.RegisterSingleton<IAppleManager>(Apple);
             DependencyService.RegisterSingleton<ILocalNotification>(LocalNotification);
+            DependencyService.RegisterSingleton<IPushNotificationService>(NotificationCenter);
             // As MainApplication and MainActivity do before the app loads: the push plugin, and the
             // geofence plugin with the app's listener.
             CrossFirebasePushNotification.Initialize();

@@ -42,10 +42,12 @@ namespace Caldeno.Tests
         public async Task A_push_for_a_section_received_in_the_foreground_opens_its_route_and_shows_its_alert()
         {
             await StartAsMemberAsync();
+            AppHost.NotificationCenter.Show("41");
 
             await UI(() => AppHost.Push.ReceiveNotification(new Dictionary<string, object>
             {
                 ["category"] = "4",
+                ["ID"] = "41",
                 ["title"] = "Tips nuevos",
                 ["body"] = "Mira los tips de la semana",
                 ["iconnumber"] = "3"
@@ -56,6 +58,7 @@ namespace Caldeno.Tests
             Assert.Equal("Tips nuevos", alert.Title);
             Assert.Equal("Mira los tips de la semana", alert.Text);
             Assert.Equal(3, await UI(() => AppMobileSettings.IconNotificationBadge));
+            Assert.DoesNotContain("41", AppHost.NotificationCenter.Shown);
         }
 
         [Fact]
