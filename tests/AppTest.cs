@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Caldeno.Api.Stub;
 using Caldeno.Example;
+using Caldeno.ViewModels;
+using Caldeno.Views.Navigation.Alerts;
 using LanbeLia.Helpers;
 using LanbeLia.Models;
 using Microsoft.AspNetCore.Builder;
@@ -149,5 +151,29 @@ namespace Caldeno.Tests
         protected static Page CurrentPage => AppHost.VisiblePage;
 
         protected static T Popup<T>() where T : PopupPage => PopupNavigation.Instance.PopupStack.OfType<T>().LastOrDefault();
+
+        protected static AlertViewModel Alert() => Popup<AlertPage>()?.BindingContext as AlertViewModel;
+
+        /// <summary>
+        /// The first view of that type under root, as the platform walks the visual tree.
+        /// </summary>
+        protected static T Find<T>(Element root) where T : Element => root.Descendants().OfType<T>().FirstOrDefault();
+
+        /// <summary>
+        /// Runs the command of a view's tap, as a tap on the phone does.
+        /// </summary>
+        protected static void Tap(View view) =>
+            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+
+        /// <summary>
+        /// Fills in the login page and taps its login button.
+        /// </summary>
+        protected static Task LogInAsync(string email, string password) => UI(() =>
+        {
+            var login = (LoginViewModel)Shell.Current.CurrentPage.BindingContext;
+            login.Email = email;
+            login.Password = password;
+            login.OnLoginCommand.Execute(null);
+        });
     }
 }

@@ -37,7 +37,7 @@ namespace Caldeno.Tests
             {
                 var popup = Popup<ChooseListTopPopupPage>();
                 popup.OnSelectCommand.Execute(popup.List.Single(l => l.Name == "cena"));
-                ((IButtonController)Descendants(popup).OfType<Button>().Single()).SendClicked();
+                ((IButtonController)popup.Descendants().OfType<Button>().Single()).SendClicked();
             });
 
             await WaitFor(() => Popup<ChooseListTopPopupPage>() == null && favs.List.Count == 1);
@@ -53,13 +53,13 @@ namespace Caldeno.Tests
             var page = await GoToAsync<FavoritesPage>("//favorites");
             var favs = await UI(() => (FavoritesViewModel)page.BindingContext);
             await WaitFor(() => favs.List.Count == 1 && !favs.IsLoading);
-            var empty = await UI(() => Descendants(page).OfType<Label>().Single(l => l.Text == "No hay recetas por mostrar"));
+            var empty = await UI(() => page.Descendants().OfType<Label>().Single(l => l.Text == "No hay recetas por mostrar"));
             Assert.False(await UI(() => empty.IsVisible));
 
             await UI(() =>
             {
-                var cell = (ViewCell)Descendants(page).OfType<ListView>().Single().TemplatedItems[0];
-                var heart = Descendants(cell.View).OfType<ImageButton>().Single();
+                var cell = (ViewCell)page.Descendants().OfType<ListView>().Single().TemplatedItems[0];
+                var heart = cell.View.Descendants().OfType<ImageButton>().Single();
                 heart.Command.Execute(heart.CommandParameter);
             });
 

@@ -37,22 +37,12 @@ namespace Caldeno.Tests
             }
         }
 
-        protected static Task LogInAsync(string email, string password) => UI(() =>
-        {
-            var login = (LoginViewModel)Shell.Current.CurrentPage.BindingContext;
-            login.Email = email;
-            login.Password = password;
-            login.OnLoginCommand.Execute(null);
-        });
-
         protected static async Task<T> GoToAsync<T>(string route) where T : Page
         {
             await UI(() => Shell.Current.GoToAsync(route));
             await WaitFor(() => Shell.Current.CurrentPage is T);
             return await UI(() => (T)Shell.Current.CurrentPage);
         }
-
-        protected static AlertViewModel Alert() => Popup<AlertPage>()?.BindingContext as AlertViewModel;
 
         /// <summary>
         /// Waits for the app's alert popup, checks its text and closes it with its button.
@@ -83,27 +73,6 @@ namespace Caldeno.Tests
 
             public void Dispose() => MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
         }
-
-        /// <summary>
-        /// Every element under the given one, as the platform walks the visual tree.
-        /// </summary>
-        protected static IEnumerable<Element> Descendants(Element element)
-        {
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                yield return child;
-                foreach (var grandChild in Descendants(child))
-                {
-                    yield return grandChild;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Runs the command of a view's tap, as a tap on the phone does.
-        /// </summary>
-        protected static void Tap(View view) =>
-            view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
 
         /// <summary>
         /// The view a collection shows for one item, made from its item template and placed in it

@@ -35,15 +35,6 @@ namespace Caldeno.Tests
             await WaitFor(() => Application.Current.MainPage is AppShellGuest && CurrentPage is HomePage);
         }
 
-        static T Find<T>(Element root) where T : Element
-        {
-            if (root is T found)
-            {
-                return found;
-            }
-            return ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
-        }
-
         /// <summary>
         /// The card the list's item template makes for the item, in the list as the platform puts it.
         /// </summary>

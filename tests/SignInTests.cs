@@ -398,7 +398,7 @@ namespace Caldeno.Tests
             await UI(() => Helpers.AlertManager.LoginOrRegisterMessage("Para calificar esta receta"));
             await WaitFor(() => Popup<LoginOrRegisterPopupPage>() != null);
 
-            await UI(() => Descendants(Popup<LoginOrRegisterPopupPage>()).OfType<Button>().Single(b => b.Text == "REGÍSTRATE").SendClicked());
+            await UI(() => Popup<LoginOrRegisterPopupPage>().Descendants().OfType<Button>().Single(b => b.Text == "REGÍSTRATE").SendClicked());
 
             await WaitFor(() => Application.Current.MainPage is AppShellLogin && CurrentPage is RegisterPage, 15000);
             Assert.False(await UI(() => AppMobileSettings.IsGuestUser));
@@ -446,8 +446,6 @@ namespace Caldeno.Tests
 
         static LoginViewModel Login() => (LoginViewModel)Shell.Current.CurrentPage.BindingContext;
 
-        static Task LogInAsync(string email, string password) => UI(() => SetLogin(email, password));
-
         static void SetLogin(string email, string password)
         {
             var login = Login();
@@ -460,18 +458,7 @@ namespace Caldeno.Tests
         /// The answer chips the quiz's tag views laid out.
         /// </summary>
         static System.Collections.Generic.IEnumerable<View> Chips(Element root) =>
-            Descendants(root).OfType<DLToolkit.Forms.Controls.TagEntryView>().SelectMany(tags => tags.Children);
-
-        static System.Collections.Generic.IEnumerable<Element> Descendants(Element root) =>
-            ((IElementController)root).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-        static void Tap(View view)
-        {
-            var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
-            tap.Command.Execute(tap.CommandParameter);
-        }
-
-        static AlertViewModel Alert() => Popup<AlertPage>()?.BindingContext as AlertViewModel;
+            root.Descendants().OfType<DLToolkit.Forms.Controls.TagEntryView>().SelectMany(tags => tags.Children);
 
         static string AlertText() => Alert()?.Text;
     }

@@ -277,16 +277,5 @@ namespace Caldeno.Tests
             await WaitFor(() => Popup<NotifiationsPopupPage>() != null);
             return await UI(() => (NotificationsViewModel)Popup<NotifiationsPopupPage>().BindingContext);
         }
-
-        static T Find<T>(Element root) where T : Element
-        {
-            foreach (var child in ((IElementController)root).LogicalChildren)
-            {
-                var found = child as T ?? Find<T>(child);
-                if (found != null)
-                    return found;
-            }
-            return null;
-        }
     }
 }

@@ -154,7 +154,7 @@ namespace Caldeno.Tests
         {
             var grid = (CollectionView)CurrentPage.FindByName("grid");
             var card = ItemView(grid, info.List.Single(i => i.Tip.Id == tipId));
-            Tap((View)Descendants(card).OfType<Label>().Single(l => l.Text == "ELIMINAR").Parent);
+            Tap((View)card.Descendants().OfType<Label>().Single(l => l.Text == "ELIMINAR").Parent);
         }
 
         static async Task<YourInfoViewModel> OpenListsTabAsync(int lists)
@@ -172,7 +172,7 @@ namespace Caldeno.Tests
         /// </summary>
         static View DeleteMark(string listName)
         {
-            var chip = Descendants(CurrentPage).OfType<Grid>()
+            var chip = CurrentPage.Descendants().OfType<Grid>()
                 .First(g => g.BindingContext is ListTop top && top.Name == listName && g.Parent is StackLayout);
             return chip.Children.OfType<Label>().Single(l => l.Text == "X");
         }
