@@ -248,6 +248,7 @@ namespace Caldeno.Tests
                 register.OnFemaleCommand.Execute(null);
                 register.OnAcceptTermsAndConditionsCommand.Execute(null);
                 register.OnAcceptPrivacyCommand.Execute(null);
+                ((DatePicker)CurrentPage.FindByName("birthDatePicker")).Date = new DateTime(1991, 7, 23);
                 Fill(register, email, Password, Password);
             });
 
@@ -257,7 +258,7 @@ namespace Caldeno.Tests
             Assert.Equal((email, "Ana López Ruiz"), (AppHost.Auth.CurrentUserEmail, AppHost.Auth.CurrentUserDisplayname));
             var record = AppHost.Database.UserInfo(AppHost.Auth.CurrentUserId);
             Assert.Equal(("Ana", "López", "Ruiz", "M"), (record["name"], record["fatherlastname"], record["motherlastname"], record["gender"]));
-            Assert.Equal(await UI(() => register.BirthDateString), record["birthdate"]);
+            Assert.Equal("23/07/1991", record["birthdate"]);
             Assert.Equal(AppHost.Auth.CurrentUserId, await UI(() => AppMobileSettings.UserId));
         }
 

@@ -74,7 +74,7 @@ namespace Caldeno.ViewModels
 
             dt = MaxDate;
             // Day-first format, e.g. the ninth of March 2024 becomes "09/03/2024". This same text
-            // is compared in BirthDate and sent as the stored birth date.
+            // is compared in BirthDate, which then replaces it with the picked date's text.
             BirthDateString = dt.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX"));
 
             BirthDate = MaxDate;
@@ -189,7 +189,8 @@ namespace Caldeno.ViewModels
 
         /// <summary>
         /// IsBirthDateChanged is true whenever the picked date's day-first text differs from
-        /// BirthDateString, which Init sets to the date of today.
+        /// BirthDateString, the text of the date before it (Init starts it at today's).
+        /// BirthDateString then takes the picked date's text, which the page shows and register sends.
         /// </summary>
         public DateTime BirthDate
         {
@@ -199,6 +200,7 @@ namespace Caldeno.ViewModels
                 if ( SetProperty(ref _birthDate, value) )
                 {
                     IsBirthDateChanged = this.BirthDate.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX")) != BirthDateString;
+                    BirthDateString = value.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX"));
                 }
             }
         }
