@@ -352,8 +352,8 @@ namespace Caldeno.ViewModels
                 }
 
                 
-                //Show tops list
-                await Shell.Current.Navigation.PushPopupAsync(new Views.Navigation.Alerts.SelectOrAddTopPopupPage(_recipe?.Id, _listTops));
+                //Show tops list, for a related card's recipe when its heart passes one
+                await Shell.Current.Navigation.PushPopupAsync(new Views.Navigation.Alerts.SelectOrAddTopPopupPage((obj as Recipe ?? _recipe)?.Id, _listTops));
             }
             catch (Exception e)
             {
