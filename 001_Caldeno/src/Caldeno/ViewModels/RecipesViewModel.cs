@@ -1330,31 +1330,28 @@ namespace Caldeno.ViewModels
                               }
                               else
                               {
-                                  if (_currentPage == 1)
+                                  var firstPage = _currentPage == 1;
+                                  // The page-1 clear, the duplicate check and the adds run as one
+                                  // main-thread step, so the check sees the list as it is cleared.
+                                  Device.BeginInvokeOnMainThread(() =>
                                   {
-                                      if (Recipes?.Count > 0)
+                                      if (firstPage)
                                       {
-                                          Device.BeginInvokeOnMainThread(() =>
+                                          if (Recipes?.Count > 0)
                                           {
                                               Recipes?.Clear();
-                                          });
+                                          }
                                       }
-                                  }
 
-                                  foreach (var busquedaReceta in r.SuccessResponse)
-                                  {
-                                      // Skips entries without a recipe and recipes already in the
-                                      // list. The Any check runs on the background thread against
-                                      // items already added, and adds queued in this same loop are
-                                      // not yet visible to it.
-                                      if (busquedaReceta.Recetas != null && !Recipes.Any(rec => rec.Id == busquedaReceta.Recetas?.Id))
+                                      foreach (var busquedaReceta in r.SuccessResponse)
                                       {
-                                          Device.BeginInvokeOnMainThread(() =>
+                                          // Skips entries without a recipe and recipes already in the list.
+                                          if (busquedaReceta.Recetas != null && !Recipes.Any(rec => rec.Id == busquedaReceta.Recetas?.Id))
                                           {
                                               Recipes.Add(Recipe.FromRecipeModel(busquedaReceta.Recetas, new Thickness(8, 7)));
-                                          });
+                                          }
                                       }
-                                  }
+                                  });
                               }
                           }
                       }
