@@ -95,7 +95,7 @@ namespace Caldeno.Tests
 
             await ChangePasswordAsync(change, "Otra1234", "Nueva1234");
 
-            await CloseAlertAsync("Cambio de contraseña", "The password is invalid or the user does not have a password.");
+            await CloseAlertAsync("Cambio de contraseña", "Contraseña actual no válida");
             Assert.Equal(Password, AppHost.Auth.Users.Single(u => u.Email == Email).Password);
         }
 

@@ -470,6 +470,11 @@ namespace Caldeno.Services.Stub
                 SignInWithPassword(email, password);
                 completion?.Invoke(true, null);
             }
+            catch (FirebaseAuthException fe) when (fe.ErrorCode == "ERROR_WRONG_PASSWORD" || fe.ErrorCode == "ERROR_USER_NOT_FOUND")
+            {
+                // The Android listener's texts for 17009 and 17011.
+                completion?.Invoke(false, fe.ErrorCode == "ERROR_WRONG_PASSWORD" ? "Contraseña actual no válida" : "Correo no válido");
+            }
             catch (Exception e)
             {
                 completion?.Invoke(false, e.Message);
