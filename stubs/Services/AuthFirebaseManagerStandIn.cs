@@ -470,10 +470,14 @@ namespace Caldeno.Services.Stub
                 SignInWithPassword(email, password);
                 completion?.Invoke(true, null);
             }
-            catch (FirebaseAuthException fe) when (fe.ErrorCode == "ERROR_WRONG_PASSWORD" || fe.ErrorCode == "ERROR_USER_NOT_FOUND")
+            // The Android listener's texts for 17009 and 17011.
+            catch (FirebaseAuthException fe) when (fe.ErrorCode == "ERROR_WRONG_PASSWORD")
             {
-                // The Android listener's texts for 17009 and 17011.
-                completion?.Invoke(false, fe.ErrorCode == "ERROR_WRONG_PASSWORD" ? "Contraseña actual no válida" : "Correo no válido");
+                completion?.Invoke(false, "Contraseña actual no válida");
+            }
+            catch (FirebaseAuthException fe) when (fe.ErrorCode == "ERROR_USER_NOT_FOUND")
+            {
+                completion?.Invoke(false, "Correo no válido");
             }
             catch (Exception e)
             {

@@ -199,8 +199,9 @@ namespace Caldeno.ViewModels
             {
                 if ( SetProperty(ref _birthDate, value) )
                 {
-                    IsBirthDateChanged = this.BirthDate.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX")) != BirthDateString;
-                    BirthDateString = value.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX"));
+                    var text = value.ToString("dd/MM/yyyy", CultureInfo.CreateSpecificCulture("es-MX"));
+                    IsBirthDateChanged = text != BirthDateString;
+                    BirthDateString = text;
                 }
             }
         }
