@@ -127,7 +127,10 @@ namespace Caldeno.Tests
             {
                 await GoToAsync<YourInfoPage>("//profile");
             }
-            await UI(() => ((YourInfoViewModel)Shell.Current.CurrentPage.BindingContext).OnYouInfoCommand.Execute(null));
+            var info = await UI(() => (YourInfoViewModel)Shell.Current.CurrentPage.BindingContext);
+            // The tab reloads the name on a return only once its first load has finished.
+            await WaitFor(() => !info.IsloadingListsTops);
+            await UI(() => info.OnYouInfoCommand.Execute(null));
             await WaitFor(() => Shell.Current.CurrentPage is ProfilePage);
             var profile = await UI(() => (ProfileViewModel)Shell.Current.CurrentPage.BindingContext);
             await WaitFor(() => profile.Password == "password");
