@@ -19,11 +19,11 @@ namespace Caldeno.Converters
         }
 
         /// <summary>
-        /// Returns the value unchanged, without inverting it.
+        /// Returns the inverted value. Throws if value is null or not a bool.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value;
+            return !((bool)value);
         }
     }
 }
