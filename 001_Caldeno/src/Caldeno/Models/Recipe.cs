@@ -321,8 +321,8 @@ namespace Caldeno.Models
                     {
                         if (IsStep(indivStep))
                         {
-                            // GetStep strips every digit, dot and hyphen anywhere in the line, not
-                            // just the leading number: "2. Bake 30 min" becomes " Bake  min".
+                            // GetStep strips only the leading run of digits, dots and hyphens:
+                            // "2. Bake 30 min" becomes " Bake 30 min".
                             result.Add(new StepRecipe { Description = GetStep(indivStep), Number = $"{stepNumber++}" });
                         }
                         else
@@ -347,7 +347,7 @@ namespace Caldeno.Models
         }
         static string GetStep(string s)
         {
-            return Regex.Replace(s,@"[\d.-]", string.Empty);
+            return Regex.Replace(s,@"^[\d.-]+", string.Empty);
         }
         static List<Products> FromProductsArray(List<LanbeLia.Models.Api.ProductoModel> productos)
         {
