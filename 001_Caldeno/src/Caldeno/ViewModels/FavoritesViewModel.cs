@@ -153,9 +153,9 @@ namespace Caldeno.ViewModels
                             List.Remove(recipe);
                             
                             // Runs without awaiting so the tap returns at once; the lists and the
-                            // app-wide favourites are refreshed in the background, in an order
-                            // that depends on whether a list filter is active.
-                            Task.Run(async ()=>
+                            // app-wide favourites are refreshed afterwards on the main thread, in
+                            // an order that depends on whether a list filter is active.
+                            Device.BeginInvokeOnMainThread(async ()=>
                             {
                                 if (AllTagsList.Any(t => t.IsSelected))
                                 {
@@ -295,6 +295,8 @@ namespace Caldeno.ViewModels
                                      // rather than asking the service again.
                                      var favsResponse = tl.Data?.Favoritos;
 
+                                     if (favsResponse == null) continue;
+
                                      foreach (var r in favsResponse)
                                      {
                                          // A recipe that belongs to several selected lists is
@@ -356,6 +358,7 @@ namespace Caldeno.ViewModels
              }
              catch (Exception e)
              {
+                 IsLoading = false;
                  
              }
          }
@@ -564,6 +567,8 @@ namespace Caldeno.ViewModels
                             if (isAllSelected || tag.IsSelected)
                             {
                                 var favs = tag.Data?.Favoritos;
+
+                                if (favs == null) continue;
 
                                 foreach (var r in favs)
                                 {
