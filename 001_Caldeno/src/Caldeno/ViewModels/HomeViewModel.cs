@@ -65,6 +65,8 @@ namespace Caldeno.ViewModels
 
         bool _keeMovingBanner = true;
 
+        bool _bannerTimerRunning;
+
         bool _checkingMyTastes;     
 
         /// <summary>
@@ -386,6 +388,8 @@ namespace Caldeno.ViewModels
 
             // Returning false stops this timer for good. OnDisappearing clears the flag, so the
             // timer stops at its next tick after the page is hidden.
+            if (!_keeMovingBanner)
+                _bannerTimerRunning = false;
             return _keeMovingBanner;
         }
 
@@ -754,7 +758,11 @@ namespace Caldeno.ViewModels
                 // The timer starts only once a load has finished, so the carousel rotates over
                 // banners that have already arrived; every 15 seconds MovingBanner advances
                 // Position and wraps it to 0 after the last banner.
-                Device.StartTimer(TimeSpan.FromSeconds(15), MovingBanner);
+                if (!_bannerTimerRunning)
+                {
+                    _bannerTimerRunning = true;
+                    Device.StartTimer(TimeSpan.FromSeconds(15), MovingBanner);
+                }
             }
         }
     }
