@@ -276,6 +276,8 @@ namespace Caldeno.ViewModels
             {
                 App.SaveLoginInfo(firebaseLoginResponse);
 
+                AppMobileSettings.IsGuestUser = false;
+
                 switch(loginAsType)
                 {
                     case LoginAsType.Google:
@@ -292,8 +294,8 @@ namespace Caldeno.ViewModels
                         break;
                 }
 
-                // This reads the stored setting, not loginAsType, so a guest flag still set from
-                // an earlier session also takes this route.
+                // This reads the stored setting, not loginAsType. The flag is reset above, so
+                // only a guest sign-in takes this route.
                 if (AppMobileSettings.IsGuestUser)
                 {
                     await App.LogInAsGuest();
