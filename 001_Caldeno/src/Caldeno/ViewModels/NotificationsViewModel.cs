@@ -146,7 +146,7 @@ namespace Caldeno.ViewModels
                 // catch reports Reload.
                 Notifications?.Clear();
                 var response = await SessionManager.Instance.Notficaciones();
-                // A response that is not a success falls through to Empty, not Reload.
+                // A response that is not a success reports Reload, not Empty.
                 if(response.IsSuccess){
                     if(response.SuccessResponse?.Data?.Count > 0){
                         foreach (var notification in response.SuccessResponse.Data)
@@ -161,7 +161,7 @@ namespace Caldeno.ViewModels
                         
                     }
                 }
-                NotifsStatus = (Notifications?.Count > 0 ) ? ListStatus.HasItems : ListStatus.Empty;
+                NotifsStatus = (Notifications?.Count > 0 ) ? ListStatus.HasItems : (response.IsSuccess ? ListStatus.Empty : ListStatus.Reload);
 
             }catch(Exception e)
             {
