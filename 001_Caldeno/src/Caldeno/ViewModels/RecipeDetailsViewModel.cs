@@ -103,7 +103,7 @@ namespace Caldeno.ViewModels
             //Get product by ID
             SessionManager.Instance.RecetasById(recipeid).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.IsCompleted && !t.IsFaulted && !t.IsCanceled)
                 {
                     if (t.Result?.IsSuccess ?? false)
                     {
@@ -378,17 +378,19 @@ namespace Caldeno.ViewModels
                     return;
                 }
 
+                string cachedComment = null;
+                Comment com = null;
                 try
                 {
                     // The text is copied before the entry is cleared. Comment is bound to the
                     // input, so clearing it first would lose the text being sent.
-                    var cachedComment = Comment;
+                    cachedComment = Comment;
 
                     //Clear Entry
                     Comment = "";
 
                     //Add comment Locally
-                    var com = new Comment
+                    com = new Comment
                     {
                         UserId = AuthFirebaseManager.Instance.CurrentUserId,
                         UserName = AuthFirebaseManager.Instance.CurrentUserDisplayname,
@@ -427,7 +429,15 @@ namespace Caldeno.ViewModels
                 }
                 catch (Exception e)
                 {
+                    //Remove comment Locally
+                    Comments.Remove(com);
+                    Comment = cachedComment;
 
+                    await AlertManager.ShowAlert(
+                            "Comentario",
+                            "No se pudo agregar tu comentario",
+                            "Ok",
+                            AlertManager.AlertType.Standard);
                 }
             }
         }
