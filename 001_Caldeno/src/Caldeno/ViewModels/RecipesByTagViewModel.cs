@@ -99,8 +99,11 @@ namespace Caldeno.ViewModels
             _loadingRemainData = true;
 
             ShowLoadingMore = true;
+            var countBefore = Recipes.Count;
             _currentPage++;
             await LoadRecipesAsync();
+            if (Recipes.Count == countBefore && _currentPage > 1)
+                _currentPage--;
             ShowLoadingMore = false;
             _loadingRemainData = false;
         }
