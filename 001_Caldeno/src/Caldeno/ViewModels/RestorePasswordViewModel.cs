@@ -121,9 +121,10 @@ namespace Caldeno.ViewModels
                         await AlertManager.ShowAlert(AppResources.RecoverPasswordAlertTitle, result.Item2, AppResources.StringOK);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     IsBusy = false;
+                    await AlertManager.ShowAlert(AppResources.RecoverPasswordAlertTitle, ex.Message, AppResources.StringOK);
                 }
             }
         }
