@@ -156,10 +156,13 @@ namespace Caldeno.ViewModels
 
             _loadingRemainData = true;
             ShowLoadingMore = true;
-            // The page number goes up before the request and stays up even when the load fails or
-            // comes back empty.
+            // The page number goes up before the request and goes back down when the load fails,
+            // is skipped or adds nothing.
             _currentPage++;
+            var countBefore = Recipes.Count;
             await LoadDataAsync();
+            if (Recipes.Count <= countBefore)
+                _currentPage--;
 
             ShowLoadingMore = false;
 
