@@ -158,8 +158,8 @@ namespace Caldeno.ViewModels
             // first page is shown.
             if (!string.IsNullOrWhiteSpace(selcatid))
             {
-                // IndexOf returns -1 when no category has the id, and Cats[-1] below then throws.
-                Position = Cats?.IndexOf(cats.FirstOrDefault(c => c.Id == selcatid)) ?? 0;
+                // IndexOf returns -1 when no category has the id; the first page is shown then.
+                Position = Math.Max(0, Cats?.IndexOf(Cats.FirstOrDefault(c => c.Id == selcatid)) ?? 0);
             }
             else if (Cats.Any(c => c.IsSelected))
             {
@@ -170,7 +170,7 @@ namespace Caldeno.ViewModels
                 Position = 0;
             }
 
-            SelectedCat = Cats[Position];
+            SelectedCat = Cats.Count > 0 ? Cats[Position] : null;
         }
 
         #endregion
