@@ -392,10 +392,9 @@ namespace Caldeno.ViewModels
         private void LoadDataAsync()
         {
             // calificacion
-            if (double.TryParse(Tip?.CalificacionPromedio, out var rating))
+            if (double.TryParse(Tip?.CalificacionPromedio, NumberStyles.Float, CultureInfo.InvariantCulture, out var rating))
             {
-                // TryParse uses the current culture, while the shown text always uses the
-                // invariant one.
+                // TryParse and the shown text both use the invariant culture.
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Negative averages are shown as zero.
