@@ -64,6 +64,7 @@ namespace Caldeno.ViewModels
             if (!_isLoadingData && !_isFirstLoad)
             {
                 _currentPage = 1;
+                RemainingItemsThreshold = 1;
                 IsNotIntenet = false;
                 IsLoading = true;
                 EmptyStatus = ListStatus.Loading;
@@ -173,10 +174,14 @@ namespace Caldeno.ViewModels
             // Clears the empty-state so the footer spinner is the only indicator while paging.
             EmptyStatus = ListStatus.None;
 
-            // Advanced before loading. If the load fails, the page number is not rolled back.
+            // Advanced before loading. If no items were added, the page number is rolled back.
+            var countBefore = Recipes.Count;
             _currentPage++;
 
             await LoadDataAsync();
+
+            if (Recipes.Count == countBefore && _currentPage > 1)
+                _currentPage--;
 
             ShowLoadingMore = false;
             _loadingRemainData = false;
