@@ -58,6 +58,7 @@ namespace Caldeno.ViewModels
         bool _topSelectedHasChanged;
         bool _isFirstLoadIniData = true;
         bool _isFirstListsTops = true;
+        bool _topsReloadPending;
 
         bool _isLoadingForYou;
         bool _isLoadingTopRecipes;
@@ -311,6 +312,11 @@ namespace Caldeno.ViewModels
             // retry. After this first pass, later appearances take the non-first path.
             _isloadingListsTops = false;
             _isFirstLoadIniData = false;
+            if (_topsReloadPending)
+            {
+                _topsReloadPending = false;
+                OnTabSelected();
+            }
         }
         #endregion
 
@@ -1013,7 +1019,10 @@ namespace Caldeno.ViewModels
             }
 
             if (_isloadingListsTops)
+            {
+                _topsReloadPending = true;
                 return;
+            }
 
             _isloadingListsTops = true;
 
