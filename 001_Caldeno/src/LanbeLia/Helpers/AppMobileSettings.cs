@@ -59,9 +59,9 @@ namespace LanbeLia.Helpers
         /// A null value is stored as an empty string, so reading it back yields "" instead of the
         /// caller's default.
         /// </summary>
-        public static async void SetSecureProperty(string name, string value)
+        public static void SetSecureProperty(string name, string value)
         {
-            await SecureStorage.SetAsync(name, value ?? "");
+            SecureStorage.SetAsync(name, value ?? "").GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -76,9 +76,9 @@ namespace LanbeLia.Helpers
         /// <summary>
         /// Booleans are kept as the text "1" or "0" so they fit the string-only secure store.
         /// </summary>
-        public static async void SetSecureProperty(string name, bool value)
+        public static void SetSecureProperty(string name, bool value)
         {
-            await SecureStorage.SetAsync(name, value ? "1" : "0");
+            SecureStorage.SetAsync(name, value ? "1" : "0").GetAwaiter().GetResult();
         }
 
         /// <summary>
