@@ -189,7 +189,7 @@ namespace LanbeLia.Services
                         iconnumber = p.Value.ToString();
                         break;
                     case "itemid":
-                    case "apps.itemid":
+                    case "aps.itemid":
                         itemid = p.Value.ToString();
                         break;
                 }
