@@ -38,7 +38,7 @@ namespace Caldeno.Droid
     [IntentFilter(new[] { Android.Content.Intent.ActionView },
         DataHost = "deeplinks.example",
         DataScheme = "https",
-        DataPathPrefix = "/*",
+        DataPathPrefix = "/",
         Categories = new[]
         {
             Android.Content.Intent.CategoryBrowsable,
