@@ -128,7 +128,14 @@ namespace Caldeno.Droid
         /// </summary>
         public static void StartGeofenceService()
         {
-            AppContext.StartService(new Intent(AppContext, typeof(GeofenceService)));
+            try
+            {
+                AppContext.StartService(new Intent(AppContext, typeof(GeofenceService)));
+            }
+            catch (Java.Lang.IllegalStateException)
+            {
+                // Refused while the app is in the background on Android 8 and later.
+            }
 
             if ((int)Android.OS.Build.VERSION.SdkInt >= 19)
             {
