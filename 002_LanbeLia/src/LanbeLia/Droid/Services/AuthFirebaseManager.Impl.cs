@@ -291,7 +291,7 @@ namespace LanbeLia.Droid.Services
                         authResult = await FirebaseAuth.Instance.SignInWithEmailAndPasswordAsync(param1, param2);
                         break;
                     case FirebaseSignInMethod.Link:
-                        FirebaseAuth.Instance.SignInWithEmailLink(param1, param2);
+                        authCredential = EmailAuthProvider.GetCredentialWithLink(param1, param2);
                         break;
                     case FirebaseSignInMethod.Phone:
                         authCredential = PhoneAuthProvider.GetCredential(param1, param2);
@@ -318,8 +318,8 @@ namespace LanbeLia.Droid.Services
 
                 // These three methods already produced an auth result above. Every other method
                 // leaves authResult null and goes through the credential overload, which signs in
-                // with SignInWithCredentialAsync. Link is not awaited and sets no credential, so
-                // it continues with a null credential.
+                // with SignInWithCredentialAsync. Link builds its credential from the email and
+                // the sign-in link.
                 if (type == FirebaseSignInMethod.CreateUser || type == FirebaseSignInMethod.Email || type == FirebaseSignInMethod.Anonymous)
                     return await SignIn(type, authResult);
 
@@ -612,8 +612,8 @@ namespace LanbeLia.Droid.Services
         }
 
         /// <summary>
-        /// The first argument is true on every branch, so callers must check the message to tell
-        /// success (null) from a failure.
+        /// The first argument is true only on success, with a null message. Failures pass false
+        /// together with a message.
         /// </summary>
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
@@ -622,11 +622,11 @@ namespace LanbeLia.Droid.Services
                 _completion?.Invoke(true, null);
             }
             else if (task.IsCanceled)
-                _completion?.Invoke(true, "Canceled");
+                _completion?.Invoke(false, "Canceled");
             else if (task.Exception != null)
-                _completion?.Invoke(true, task.Exception.Message);
+                _completion?.Invoke(false, task.Exception.Message);
             else
-                _completion?.Invoke(true, "unknown error");
+                _completion?.Invoke(false, "unknown error");
         }
     }
     
