@@ -16,8 +16,8 @@ namespace LanbeLia.Droid.Services
     public class DBFirebaseManagerImpl : IDBFirebaseManager
     {
         /// <summary>
-        /// Static, so only one pending GetUserInfo callback exists; a second call before the first
-        /// answer arrives replaces it, and both listeners then report to the newer callback.
+        /// Static, so it holds only the most recent GetUserInfo callback; each listener reports to
+        /// the callback of the call that created it.
         /// </summary>
         private static Action<CaldeNoFirebaseUser> _OnUserDataCompleted = null;
 
@@ -62,7 +62,7 @@ namespace LanbeLia.Droid.Services
         /// </summary>
         public async Task GetUserInfo(string userid, Action<CaldeNoFirebaseUser> OnCompleted = null)
         {
-            // Stored before any check so the null callback at the end reaches the caller on every
+            // Stored before any check; the null callback at the end reaches this caller on every
             // failure path.
             _OnUserDataCompleted = OnCompleted;
 
@@ -75,7 +75,7 @@ namespace LanbeLia.Droid.Services
                         // Not awaited: the single-value listener answers on its own thread later.
                         mRootFirebaseDatabase
                             .Child("usersInfo/" + userid)
-                            .AddListenerForSingleValueEvent(new GetUserDataEventListener(userid));
+                            .AddListenerForSingleValueEvent(new GetUserDataEventListener(userid) { _onCompleted = OnCompleted });
                         return;
                     }
                 }
@@ -85,16 +85,19 @@ namespace LanbeLia.Droid.Services
 
             }
 
-            _OnUserDataCompleted?.Invoke(null);
+            OnCompleted?.Invoke(null);
             return;
         }
 
         /// <summary>
-        /// Android-side listener bridging one database read back to the stored static callback.
+        /// Android-side listener bridging one database read back to the callback of the call that
+        /// created it.
         /// </summary>
         internal class GetUserDataEventListener : Java.Lang.Object, IValueEventListener
         {
             private string _userid = "";
+
+            internal Action<CaldeNoFirebaseUser> _onCompleted = null;
 
             /// <summary>
             /// JNI constructor needed by the Java bridge when it recreates this object from a
@@ -110,7 +113,7 @@ namespace LanbeLia.Droid.Services
             public void OnCancelled(DatabaseError error)
             {
                 // A cancelled or denied read is reported the same way as a missing profile: null.
-                _OnUserDataCompleted?.Invoke(null);
+                _onCompleted?.Invoke(null);
             }
 
             public void OnDataChange(DataSnapshot snapshot)
@@ -124,7 +127,7 @@ namespace LanbeLia.Droid.Services
                         {
                             // A snapshot that cannot be turned into a user falls through to the
                             // null callback below.
-                            _OnUserDataCompleted?.Invoke(CaldeNoFirebaseUserAndroid.GetUserFromDataSnapshot(snapshot));
+                            _onCompleted?.Invoke(CaldeNoFirebaseUserAndroid.GetUserFromDataSnapshot(snapshot));
                             return;
                         }
                         catch (Exception e)
@@ -134,7 +137,7 @@ namespace LanbeLia.Droid.Services
                     }
                 }
 
-                _OnUserDataCompleted?.Invoke(null);
+                _onCompleted?.Invoke(null);
                 return;
             }
         }
