@@ -154,9 +154,9 @@ namespace LanbeLia.Droid.Services
                 bundle.PutString("title", notificationInfo?.Title);
                 bundle.PutString("message", notificationInfo?.Message);
                 resultIntent.PutExtras(bundle);
-                // Request code 0 and OneShot mean every notification shares one pending intent
-                // slot.
-                PendingIntent pendingResultIntent = PendingIntent.GetActivity(context, 0, resultIntent, PendingIntentFlags.OneShot);
+                // The request code follows the notification id, so each visible notification keeps
+                // its own pending intent slot.
+                PendingIntent pendingResultIntent = PendingIntent.GetActivity(context, NotificationId % NotificationMaxId, resultIntent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
                 // Create the style for the notification
                 NotificationCompat.BigTextStyle style = new NotificationCompat.BigTextStyle();
