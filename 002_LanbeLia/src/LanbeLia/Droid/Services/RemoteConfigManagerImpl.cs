@@ -14,7 +14,7 @@ namespace LanbeLia.Droid.Services
             // Defaults apply until a fetch is activated and whenever the fetch fails.
             var defaults = new Dictionary<string, Java.Lang.Object>();
             defaults.Add("enable_geofence_pesto", new Java.Lang.Boolean(false));
-            defaults.Add("play_videos_from", new Java.Lang.String("server_local"));
+            defaults.Add("play_videos_from", new Java.Lang.String("\"server_local\""));
 
             FirebaseRemoteConfig.Instance.SetDefaults(defaults);
         }
