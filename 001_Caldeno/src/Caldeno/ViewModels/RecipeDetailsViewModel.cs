@@ -708,7 +708,7 @@ namespace Caldeno.ViewModels
             // whole number with 5 stars. Otherwise one decimal, and the stars are the truncated
             // value, so 3.7 shows "3.7" with 3 stars. A rating that does not parse, or a null
             // recipe, shows "0".
-            if (double.TryParse(_recipe?.Rating, out rating))
+            if (double.TryParse(_recipe?.Rating, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out rating))
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
