@@ -345,8 +345,8 @@ namespace Caldeno.ViewModels
 
         /// <summary>
         /// Loads the next page when the list nears its end. It stops when the end was reached (-1)
-        /// or a load is running. The page number is incremented before the request. A failed or
-        /// empty response does not roll it back, so a retry asks for the following page.
+        /// or a load is running. The page number is incremented before the request. A load that
+        /// adds nothing rolls it back, so a retry asks for the same page.
         /// </summary>
         async void ExecuteLoadMoreCommand(object obj)
         {
@@ -363,6 +363,7 @@ namespace Caldeno.ViewModels
             _loadingRemainData = true;
             ShowLoadingMore = true;
 
+            var countBefore = Recipes.Count;
             _currentPage++;
 
             if (string.IsNullOrWhiteSpace(GetSelectedSubCatUrl()))
@@ -396,6 +397,9 @@ namespace Caldeno.ViewModels
             {
                 await LoadRecipesByCatAsync();
             }
+
+            if (Recipes.Count == countBefore && _currentPage > 1)
+                _currentPage--;
 
             ShowLoadingMore = false;
             _loadingRemainData = false;
