@@ -18,11 +18,6 @@ namespace Caldeno.Services.Stub
         readonly Dictionary<string, Dictionary<string, string>> usersInfo = new Dictionary<string, Dictionary<string, string>>();
 
         /// <summary>
-        /// One pending GetUserInfo callback, as on Android: a later call takes it over.
-        /// </summary>
-        Action<CaldeNoFirebaseUser> onUserDataCompleted;
-
-        /// <summary>
         /// A copy of the user's node, or null when there is none.
         /// </summary>
         public IReadOnlyDictionary<string, string> UserInfo(string userId)
@@ -77,20 +72,19 @@ namespace Caldeno.Services.Stub
         /// </summary>
         public Task GetUserInfo(string userid, Action<CaldeNoFirebaseUser> OnCompleted = null)
         {
-            onUserDataCompleted = OnCompleted;
             if (string.IsNullOrWhiteSpace(userid))
             {
-                onUserDataCompleted?.Invoke(null);
+                OnCompleted?.Invoke(null);
                 return Task.CompletedTask;
             }
             var context = SynchronizationContext.Current;
             if (context != null)
             {
-                context.Post(_ => onUserDataCompleted?.Invoke(Read(userid)), null);
+                context.Post(_ => OnCompleted?.Invoke(Read(userid)), null);
             }
             else
             {
-                onUserDataCompleted?.Invoke(Read(userid));
+                OnCompleted?.Invoke(Read(userid));
             }
             return Task.CompletedTask;
         }
