@@ -486,9 +486,7 @@ namespace Caldeno.Services.Stub
         }
 
         /// <summary>
-        /// Nothing happens with nobody signed in. A failure reports false with Firebase's message
-        /// (the Android listener reports true on every branch, which makes the app announce a
-        /// change that did not happen).
+        /// Nothing happens with nobody signed in. A failure reports false with Firebase's message.
         /// </summary>
         public void UpdatePassword(string newPassword, Action<bool, string> completion)
         {

@@ -15,7 +15,7 @@ namespace Caldeno.Services.Stub
         readonly Dictionary<string, string> active = new Dictionary<string, string>
         {
             ["enable_geofence_pesto"] = "false",
-            ["play_videos_from"] = "server_local"
+            ["play_videos_from"] = "\"server_local\""
         };
         readonly Dictionary<string, string> published = new Dictionary<string, string>();
 
