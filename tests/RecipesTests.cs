@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -111,6 +112,11 @@ namespace Caldeno.Tests
                 Assert.Equal("Ensalada caprese con pesto", await UI(() => vm.Recipes.First().Name));
                 Assert.Equal(new[] { "TIPOS DE RECETAS", "SALSAS", "MARCAS" }, await UI(() => vm.Categories.Select(c => c.Name).ToArray()));
 
+                // A next page that fails while the server is down is asked for again, not skipped.
+                Api.Down = true;
+                await UI(() => vm.LoadMoreCommand.Execute(null));
+                await WaitFor(() => !vm.ShowLoadingMore);
+                Api.Down = false;
                 await UI(() => vm.LoadMoreCommand.Execute(null));
                 await WaitFor(() => vm.Recipes.Count == 21 && !vm.ShowLoadingMore);
                 Assert.Equal("Botana 9", await UI(() => vm.Recipes.Last().Name));
@@ -122,6 +128,7 @@ namespace Caldeno.Tests
             }
             finally
             {
+                Api.Down = false;
                 older.ForEach(r => catalog.Recipes.Remove(r));
             }
         }
@@ -259,6 +266,8 @@ namespace Caldeno.Tests
             Assert.Equal("5", await UI(() => vm.Rating));
             Assert.Equal(5, await UI(() => vm.Ingredients.Count));
             Assert.Equal(4, await UI(() => vm.Steps.Count));
+            // Only the step's leading number goes; the numbers in its text stay.
+            Assert.Equal(" Cuece 400 g de pasta en agua con sal.", await UI(() => vm.Steps[0].Description));
             Assert.Equal(2, await UI(() => vm.Products.Count));
             await WaitFor(() => vm.RelatedRecipes.Count > 0);
             Assert.DoesNotContain("Pasta al pesto", await UI(() => Names(vm.RelatedRecipes)));
@@ -269,7 +278,17 @@ namespace Caldeno.Tests
         {
             await StartAsMemberAsync();
             var catalogue = await OpenCatalogueAsync();
-            var vm = await OpenDetailsAsync(catalogue, "Sopa de tortilla");
+            // On a phone whose language writes a decimal comma, the server's "4.5" still reads 4.5.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-ES");
+            RecipeDetailsViewModel vm;
+            try
+            {
+                vm = await OpenDetailsAsync(catalogue, "Sopa de tortilla");
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
             var recipe = await UI(() => catalogue.Recipes.First(r => r.Name == "Sopa de tortilla"));
             Assert.Equal("4.5", await UI(() => vm.Rating));
             Assert.Equal("0", await UI(() => vm.MyRating));
