@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -110,8 +111,18 @@ namespace Caldeno.Tests
         {
             await StartAsMemberAsync();
             var tips = await OpenTipsAsync();
-            var details = await OpenTipAsync(tips, "1");
-            await WaitFor(() => details.Rating == "4.5");
+            // On a phone whose language writes a decimal comma, the server's "4.5" still reads 4.5.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-ES");
+            TipDetailsViewModel details;
+            try
+            {
+                details = await OpenTipAsync(tips, "1");
+                await WaitFor(() => details.Rating == "4.5");
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
 
             Assert.Equal("3", await UI(() => { details.RateTipCommand.Execute("3"); return details.MyRating; }));
             await WaitFor(() => details.Tip.RatingCancellationTokenSource == null);
