@@ -205,7 +205,7 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task With_no_notifications_the_popup_says_there_are_none()
+        public async Task With_no_notifications_the_popup_says_there_are_none_and_a_failed_request_offers_a_reload()
         {
             var table = Api.Store.Catalog.Seed["notificaciones"].AsArray();
             var rows = table.ToList();
@@ -218,9 +218,17 @@ namespace Caldeno.Tests
 
                 await WaitFor(() => notifications.NotifsStatus == ListStatus.Empty);
                 Assert.Equal("No hay notificaciones por el momento", await UI(() => notifications.Message));
+
+                Api.Down = true;
+                await UI(() => notifications.ReloadCommand.Execute(null));
+                await WaitFor(() => notifications.NotifsStatus == ListStatus.Reload);
+                Api.Down = false;
+                await UI(() => notifications.ReloadCommand.Execute(null));
+                await WaitFor(() => notifications.NotifsStatus == ListStatus.Empty);
             }
             finally
             {
+                Api.Down = false;
                 foreach (var row in rows)
                     table.Add(row);
             }
