@@ -46,7 +46,7 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task The_last_favourite_taken_off_with_its_heart_leaves_the_empty_message()
+        public async Task The_last_favourite_taken_off_with_its_heart_leaves_the_empty_message_and_a_TOP_list_made_meanwhile_can_be_chosen()
         {
             await StartWithAccountAsync(() => SessionManager.Instance.AgregarFav("23"));
 
@@ -55,6 +55,7 @@ namespace Caldeno.Tests
             await WaitFor(() => favs.List.Count == 1 && !favs.IsLoading);
             var empty = await UI(() => page.Descendants().OfType<Label>().Single(l => l.Text == "No hay recetas por mostrar"));
             Assert.False(await UI(() => empty.IsVisible));
+            await SessionManager.Instance.CrearListaTop("postre");
 
             await UI(() =>
             {
@@ -65,6 +66,19 @@ namespace Caldeno.Tests
 
             await WaitFor(() => favs.List.Count == 0 && empty.IsVisible);
             Assert.Empty((await SessionManager.Instance.Favoritos()).SuccessResponse.Data);
+
+            // The heart's refresh brings the new list without its recipes; choosing it still ends
+            // the loading.
+            await WaitFor(() => favs.AllTagsList.Count == 1);
+            await UI(() => favs.OnShowFavListsCommand.Execute(null));
+            await WaitFor(() => Popup<ChooseListTopPopupPage>()?.List.Count == 1);
+            await UI(() =>
+            {
+                var popup = Popup<ChooseListTopPopupPage>();
+                popup.OnSelectCommand.Execute(popup.List.Single());
+                ((IButtonController)popup.Descendants().OfType<Button>().Single()).SendClicked();
+            });
+            await WaitFor(() => Popup<ChooseListTopPopupPage>() == null && !favs.IsLoading && empty.IsVisible);
         }
     }
 }
