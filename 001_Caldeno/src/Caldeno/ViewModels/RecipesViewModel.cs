@@ -198,12 +198,12 @@ namespace Caldeno.ViewModels
                         {
                             c.IsSelected = true;
                             str += c.Name?.ToUpper();
-                            foreach (var cssssse in c.List)
+                            foreach (var item in c.List)
                             {
-                                if (AppMobileSettings.OnRecipeSubCategoryUrl == cssssse.Url)
+                                if (AppMobileSettings.OnRecipeSubCategoryUrl == item.Url)
                                 {
-                                    cssssse.IsSelected = true;
-                                    str = str + " / " + cssssse.Name;
+                                    item.IsSelected = true;
+                                    str = str + " / " + item.Name;
                                     break;
                                 }
                             }
@@ -1502,12 +1502,12 @@ namespace Caldeno.ViewModels
                 if (c.IsSelected ||
                     AppMobileSettings.OnRecipesByCategory && c.Id == AppMobileSettings.OnRecipeCategoryId)
                 {
-                    foreach (var cssssse in c.List)
+                    foreach (var item in c.List)
                     {
-                        if (cssssse.IsSelected ||
-                            AppMobileSettings.OnRecipesByCategory && cssssse.Url == AppMobileSettings.OnRecipeSubCategoryUrl)
+                        if (item.IsSelected ||
+                            AppMobileSettings.OnRecipesByCategory && item.Url == AppMobileSettings.OnRecipeSubCategoryUrl)
                         {
-                            url = cssssse.Url;
+                            url = item.Url;
                             break;
                         }
                     }
