@@ -4,7 +4,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using FFImageLoading.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using tmpf = FFImageLoading.Work.TaskParameter;
 using FFImageLoading.Transformations;
 using FFImageLoading;
 using FFImageLoading.Svg.Forms;
