@@ -142,7 +142,7 @@ namespace LanbeLia.Services
             AuthToken = await GetApiToken();
             // Pages hold 20 recipes and are numbered from 1; meta=* is added to every paged recipe
             // query in this class.
-            var form = FormOptions(null, "/api/recetas" + string.Format("?limit={0}&page={1}&meta=*", 20, currentPage));
+            var form = FormOptions(null, "/api/recetas" + string.Format("?limit={0}&page={1}&meta=*", Constants.PageSize, currentPage));
             form.Add("useNewApi", "true");
             return await GetWithResponse<Models.Api.RecipesResponse, ErrorResponse>(form);
 
@@ -153,7 +153,7 @@ namespace LanbeLia.Services
             AuthToken = await GetApiToken();
             // The tag goes into the query string without encoding, unlike the search text, so tags
             // with spaces or '&' change the query.
-            var form = FormOptions(null, string.Format("/api/recetas?filter[tags][like]={0}", tag) + string.Format("&limit={0}&page={1}&meta=*", 20, currentPage));
+            var form = FormOptions(null, string.Format("/api/recetas?filter[tags][like]={0}", tag) + string.Format("&limit={0}&page={1}&meta=*", Constants.PageSize, currentPage));
             form.Add("useNewApi", "true");
             return await GetWithResponse<Models.Api.RecipesResponse, ErrorResponse>(form);
         }
@@ -172,7 +172,7 @@ namespace LanbeLia.Services
             AuthToken = await GetApiToken();
             // The search text is URL-encoded; with the default empty text the filter is contains=
             // with no value.
-            var form = FormOptions(null, string.Format("/api/recetas?filter[nombre][contains]={0}", HttpUtility.UrlEncode(text)) + string.Format("&limit={0}&page={1}&meta=*", 20, currentPage));
+            var form = FormOptions(null, string.Format("/api/recetas?filter[nombre][contains]={0}", HttpUtility.UrlEncode(text)) + string.Format("&limit={0}&page={1}&meta=*", Constants.PageSize, currentPage));
             form.Add("useNewApi", "true");
             return await GetWithResponse<Models.Api.RecipesResponse, ErrorResponse>(form);
 
@@ -184,7 +184,7 @@ namespace LanbeLia.Services
             // Public category listing: sent without a token, and the category value is inserted
             // into the query unencoded.
             AuthToken = "";
-            var form = FormOptions(null, string.Format("/api/recetas_categorias?fields=*.*.*.*&filter[categorias_id.url]={0}", categoria) + string.Format("&limit={0}&page={1}&meta=*", 20, page));
+            var form = FormOptions(null, string.Format("/api/recetas_categorias?fields=*.*.*.*&filter[categorias_id.url]={0}", categoria) + string.Format("&limit={0}&page={1}&meta=*", Constants.PageSize, page));
 
             form.Add("useNewApi", "true");
             return await GetWithResponse<Caldeno.Models.Api.RecetasResponse, ErrorResponse>(form);
@@ -416,7 +416,7 @@ namespace LanbeLia.Services
             AuthToken = "";
             // The chosen options are URL-encoded as a single tags value; results come in pages of
             // 20.
-            var form = FormOptions(null, string.Format("/wizard?tags={0}", HttpUtility.UrlEncode(opciones)) + string.Format("&limit={0}&page={1}&meta=*", 20, page));
+            var form = FormOptions(null, string.Format("/wizard?tags={0}", HttpUtility.UrlEncode(opciones)) + string.Format("&limit={0}&page={1}&meta=*", Constants.PageSize, page));
 
             form.Add("useNewApi", "true");
             return await GetWithResponse<RecipesWizardResponse, ErrorResponse>(form);
