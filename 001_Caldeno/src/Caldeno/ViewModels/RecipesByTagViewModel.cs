@@ -145,7 +145,7 @@ namespace Caldeno.ViewModels
                         // separately, so a failure in favourites does not stop the recipes from
                         // showing.
                         var favs = SessionManager.Instance.Favoritos();
-                        var recTask = SessionManager.Instance.RecetasByTag(_tag, (int)_currentPage);
+                        var recTask = SessionManager.Instance.RecetasByTag(_tag, _currentPage);
 
                         try
                         {
