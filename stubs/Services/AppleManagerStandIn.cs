@@ -1,4 +1,4 @@
-// Stands in for Sign in with Apple (IAppleManager; 001's WebAppleManager needs a browser): SignInAsync
+// Stands in for Sign in with Apple (IAppleManager; the shared WebAppleManager needs a browser): SignInAsync
 // hands the app an Apple ID token for the stand-in Account (Apple's token names no one, only the
 // account id and e-mail), or, when a test set NextError, the failure of the sign-in. As on Android,
 // the native sign-in is not available unless a test says so.

@@ -1,5 +1,5 @@
 // Stands in for Firebase Authentication as the Android part implements IAuthFirebaseManager over it
-// (002 AuthFirebaseManagerImpl): the users (e-mail and password, anonymous, or a Google, Facebook or
+// (Droid AuthFirebaseManagerImpl): the users (e-mail and password, anonymous, or a Google, Facebook or
 // Apple identity) are kept in memory for the process. The signed-in user is kept in the device's
 // storage, as Firebase keeps it there, so a phone with cleared storage starts signed out. Failures carry
 // Firebase's error codes, which the app's AuthFirebaseManager.GetErrorMessage turns into its texts.

@@ -1,7 +1,7 @@
 // Stands in for the Firebase realtime database as the Android part implements IDBFirebaseManager over
-// it (002 DBFirebaseManagerImpl): the node usersInfo/{user id} of each user, kept in memory for the
+// it (Droid DBFirebaseManagerImpl): the node usersInfo/{user id} of each user, kept in memory for the
 // process. An update merges its keys into the node as UpdateChildren does, with blank values left out
-// when ignoreEmptyAndNull is set (002 CaldeNoFirebaseUserAndroid.ToDictionary).
+// when ignoreEmptyAndNull is set (Droid CaldeNoFirebaseUserAndroid.ToDictionary).
 using System;
 using System.Collections.Generic;
 using System.Threading;

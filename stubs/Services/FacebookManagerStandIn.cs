@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK (the Android part's IFacebookManager, absent from 002): Login hands the
+// Stands in for the Facebook SDK (the Android part's IFacebookManager, absent from Droid): Login hands the
 // app an access token for the stand-in Account, or, when a test set NextError, the failure of the
 // login, so that the app's own Firebase sign-in path runs with it. LogEvent keeps the app-event names
 // in Events, in the order logged.

@@ -1,4 +1,4 @@
-// Stands in for Google Sign-In (the Android part's IGoogleManager, absent from 002): LogIn hands the app
+// Stands in for Google Sign-In (the Android part's IGoogleManager, absent from Droid): LogIn hands the app
 // a Google ID token for the stand-in Account, or, when a test set NextError, the failure of the
 // sign-in, so that the app's own Firebase sign-in path runs with it.
 using System;

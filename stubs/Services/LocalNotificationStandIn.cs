@@ -1,4 +1,4 @@
-// Stands in for the Android part's local notifications (002 LocalNotificationImpl): a geofence
+// Stands in for the Android part's local notifications (Droid LocalNotificationImpl): a geofence
 // transition of a monitored region that shows notifications for that transition posts one, its content
 // from Helper.GetGeofenceRandomMessage(); the posted notifications are kept in Shown, oldest first.
 using System;

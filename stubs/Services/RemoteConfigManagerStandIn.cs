@@ -1,5 +1,5 @@
 // Stands in for Firebase Remote Config as the Android part implements IRemoteConfigManager over it
-// (002 RemoteConfigManagerImpl): the app's defaults, and values a host or test publishes with SetValue,
+// (Droid RemoteConfigManagerImpl): the app's defaults, and values a host or test publishes with SetValue,
 // which take effect at the next FetchAndActivateAsync.
 using System;
 using System.Collections.Generic;
