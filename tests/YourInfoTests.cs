@@ -29,8 +29,7 @@ namespace Caldeno.Tests
 
             var info = await OpenYourInfoAsync();
             await WaitFor(() => info.UserName == "Ana" && info.NumberLists == "1" && info.NumberFavs == "2" && info.NumberTips == "1");
-            // A tab chosen before the first load is over keeps the "para ti" recipes (the lists
-            // tab waits for no load already running), so the user's tap comes after it.
+            // The first load shows the "para ti" recipes; the lists tab is chosen after it.
             await WaitFor(() => info.RecipeListStatus == ListStatus.Completed && !info.IsloadingListsTops);
             Assert.True(await UI(() => info.List.Count > 0 && info.List.All(i => i.IsRecipe)));
 
@@ -38,6 +37,11 @@ namespace Caldeno.Tests
             await WaitFor(() => info.ShowLists && info.TopsList1.Count == 1 && info.List.Count == 1);
             Assert.Equal("cena", await UI(() => info.TopsList1.Single().Name));
             Assert.Equal("21", await UI(() => info.List.Single().Recipe.Id));
+            // Back on Tu info, the chosen lists tab loads again once the page's own reload is over.
+            await GoToAsync<HomePage>("//home");
+            var page = await GoToAsync<YourInfoPage>("//profile");
+            Assert.Same(info, await UI(() => page.BindingContext));
+            await WaitFor(() => info.RecipeListStatus == ListStatus.Completed && info.List.Count == 1 && !info.IsloadingListsTops);
 
             await UI(() => info.TabSelectCommand.Execute("3"));
             await WaitFor(() => !info.ShowLists && info.RecipeListStatus == ListStatus.Completed && info.List.Count == 2);
