@@ -15,12 +15,6 @@ namespace LanbeLia.Droid.Services
     /// </summary>
     public class DBFirebaseManagerImpl : IDBFirebaseManager
     {
-        /// <summary>
-        /// Static, so it holds only the most recent GetUserInfo callback; each listener reports to
-        /// the callback of the call that created it.
-        /// </summary>
-        private static Action<CaldeNoFirebaseUser> _OnUserDataCompleted = null;
-
         public DBFirebaseManagerImpl()
         {
         }
@@ -62,10 +56,6 @@ namespace LanbeLia.Droid.Services
         /// </summary>
         public async Task GetUserInfo(string userid, Action<CaldeNoFirebaseUser> OnCompleted = null)
         {
-            // Stored before any check; the null callback at the end reaches this caller on every
-            // failure path.
-            _OnUserDataCompleted = OnCompleted;
-
             try
             {
                 if (!string.IsNullOrWhiteSpace(userid))
