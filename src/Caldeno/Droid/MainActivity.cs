@@ -94,7 +94,7 @@ namespace Caldeno.Droid
             VideoPlayerRenderer.Init(this);
 
             // effects
-            FormsHelper.ForceLoadingAssemblyContainingType(typeof(Effects));
+            FormsHelper.ForceLoadingAssemblyContainingType(typeof(UXDivers.Effects.Effects));
 
             // Guarded because GeofenceService may already have initialised the plugin.
             if (!Plugin.Geofence.CrossGeofence.IsInitialized)
