@@ -43,7 +43,7 @@ namespace Caldeno.Tests
         }
 
         [Fact]
-        public async Task Back_to_the_first_step_drops_the_picks_and_next_on_the_last_step_opens_the_results()
+        public async Task Back_drops_the_picks_of_the_step_returned_to_and_next_on_the_last_step_opens_the_results()
         {
             var wizard = await OpenWizardAsync();
 
@@ -51,13 +51,16 @@ namespace Caldeno.Tests
             await UI(() => wizard.OnPrevCommand.Execute(null));
             Assert.Equal(0, await UI(() => wizard.WizardSelected));
             await Pick(wizard, "Carne");
-            await UI(() => wizard.OnNextCommand.Execute(null));
+            // Back from the third step: the second step's pick is made again, not added to.
+            await Pick(wizard, "Rápido");
+            await UI(() => wizard.OnPrevCommand.Execute(null));
+            await Pick(wizard, "Elaborado");
             Assert.Equal(2, await UI(() => wizard.WizardSelected));
             await UI(() => wizard.OnNextCommand.Execute(null));
 
             var results = await ResultsAsync();
-            Assert.Equal(new[] { "Carne" }, await UI(() => results.WizardItems.Select(i => i.Name).ToList()));
-            Assert.Equal(new[] { "Carne en su jugo" }, await UI(() => results.Recipes.Select(r => r.Name).ToList()));
+            Assert.Equal(new[] { "Carne", "Elaborado" }, await UI(() => results.WizardItems.Select(i => i.Name).ToList()));
+            Assert.Equal(new[] { "Carne en su jugo", "Pescado a la veracruzana", "Pollo a la naranja" }, await UI(() => results.Recipes.Select(r => r.Name).ToList()));
         }
 
         [Fact]

@@ -148,10 +148,10 @@ namespace Caldeno.ViewModels
                 }
                 else
                 {
-                    // Going back from step N drops only the picks whose GroupId matches step N's
-                    // Id; picks made on earlier steps stay. Going back from step 1 clears every
-                    // pick at once.
-                    var wId = WizardItems[WizardSelected].Id;
+                    // Going back from step N drops only the picks whose GroupId matches the Id
+                    // of step N-1, the step returned to, whose pick is made again; picks made on
+                    // earlier steps stay. Going back from step 1 clears every pick at once.
+                    var wId = WizardItems[WizardSelected - 1].Id;
                     _optionsWizardItems.RemoveAll(i => i.GroupId == wId);
                 }
                 WizardSelected--;
