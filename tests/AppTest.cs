@@ -36,6 +36,13 @@ namespace Caldeno.Tests
         /// </summary>
         public bool Down { get; set; }
 
+        /// <summary>
+        /// Requests to this path are answered only after SlowFor, as over a slow connection.
+        /// </summary>
+        public string SlowPath { get; set; }
+
+        public TimeSpan SlowFor { get; set; }
+
         public async Task InitializeAsync()
         {
             api = ApiServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
@@ -45,6 +52,10 @@ namespace Caldeno.Tests
                 {
                     context.Response.StatusCode = 503;
                     return;
+                }
+                if (context.Request.Path.Value == SlowPath)
+                {
+                    await Task.Delay(SlowFor);
                 }
                 await next();
             });

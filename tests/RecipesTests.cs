@@ -183,6 +183,26 @@ namespace Caldeno.Tests
             Assert.Equal(new[] { "Ensalada caprese con pesto", "Pollo al pesto", "Pasta al pesto" }, await UI(() => Names(vm.Recipes)));
             Assert.Equal("SALSAS / Pesto", await UI(() => vm.SelectedCatText));
 
+            try
+            {
+                // A next page asked for while a slow pull to refresh still loads ends, and so
+                // does the refresh. A refresh whose request times out (after 60 s) ends too, and
+                // offers a reload.
+                Api.SlowPath = "/api/recetas_categorias";
+                Api.SlowFor = TimeSpan.FromSeconds(1);
+                await UI(() => Find<RefreshView>(CurrentPage).IsRefreshing = true);
+                await UI(() => vm.LoadMoreCommand.Execute(null));
+                await WaitFor(() => !vm.ShowLoadingMore && !vm.IsRefreshing && vm.Recipes.Count == 3);
+                Api.SlowFor = TimeSpan.FromSeconds(61);
+                await UI(() => Find<RefreshView>(CurrentPage).IsRefreshing = true);
+                await WaitFor(() => !vm.IsRefreshing, 70000);
+                Assert.Equal(ListStatus.Error, await UI(() => vm.RecipesLisStatus));
+            }
+            finally
+            {
+                Api.SlowPath = null;
+            }
+
             await UI(() => vm.OnClearFilterCommand.Execute(null));
             await WaitFor(() => vm.Recipes.Count == 12 && vm.RecipesLisStatus == ListStatus.HasItems);
             Assert.Equal("", await UI(() => vm.SelectedCatText));

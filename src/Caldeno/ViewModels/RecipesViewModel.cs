@@ -366,36 +366,44 @@ namespace Caldeno.ViewModels
             var countBefore = Recipes.Count;
             _currentPage++;
 
-            if (string.IsNullOrWhiteSpace(GetSelectedSubCatUrl()))
+            // A request that fails (a timeout, or a filtered load that is cancelled) ends the load
+            // as one that added nothing.
+            try
             {
-
-                var t1 = await SessionManager.Instance.Recetas(_currentPage);
-
-                if (t1.IsSuccess)
+                if (string.IsNullOrWhiteSpace(GetSelectedSubCatUrl()))
                 {
-                    if (t1.SuccessResponse.Count <= 0)
-                    {
-                        RemainingItemsThreshold = -1;
-                    }
-                    else
-                    {
-                        // Only a reset page counter reaches 1 here, since it was just incremented
-                        // from at least 1.
-                        if (_currentPage == 1)
-                        {
-                            Recipes?.Clear();
-                        }
 
-                        foreach (var r in t1.SuccessResponse)
+                    var t1 = await SessionManager.Instance.Recetas(_currentPage);
+
+                    if (t1.IsSuccess)
+                    {
+                        if (t1.SuccessResponse.Count <= 0)
                         {
-                            Recipes.Add(Recipe.FromRecipeModel(r, new Thickness(8, 7)));
+                            RemainingItemsThreshold = -1;
+                        }
+                        else
+                        {
+                            // Only a reset page counter reaches 1 here, since it was just incremented
+                            // from at least 1.
+                            if (_currentPage == 1)
+                            {
+                                Recipes?.Clear();
+                            }
+
+                            foreach (var r in t1.SuccessResponse)
+                            {
+                                Recipes.Add(Recipe.FromRecipeModel(r, new Thickness(8, 7)));
+                            }
                         }
                     }
                 }
+                else
+                {
+                    await LoadRecipesByCatAsync();
+                }
             }
-            else
+            catch (Exception e)
             {
-                await LoadRecipesByCatAsync();
             }
 
             if (Recipes.Count == countBefore && _currentPage > 1)
@@ -455,7 +463,13 @@ namespace Caldeno.ViewModels
 
             OnPropertyChanged(nameof(SelectedCatText));
 
-            await LoadRecipesByCatAsync();
+            try
+            {
+                await LoadRecipesByCatAsync();
+            }
+            catch (TaskCanceledException)
+            {
+            }
         }
 
         /// <summary>
@@ -518,7 +532,13 @@ namespace Caldeno.ViewModels
             }
             else
             {
-                await LoadRecipesByCatAsync();
+                try
+                {
+                    await LoadRecipesByCatAsync();
+                }
+                catch (TaskCanceledException)
+                {
+                }
             }
 
             IsRefreshing = false;
@@ -1251,9 +1271,10 @@ namespace Caldeno.ViewModels
 
         /// <summary>
         /// Loads one page of recipes for the selected sub-category URL at _currentPage. The
-        /// returned task is completed by the continuation, not by this method. If a load is already
-        /// running, the task handed back is never completed, so a caller awaiting it never resumes.
-        /// Favourites are refreshed in parallel and their result is not awaited.
+        /// returned task is completed by the continuation, not by this method, and is cancelled
+        /// when the request fails. If a load is already running, nothing is loaded and the task
+        /// handed back is already completed. Favourites are refreshed in parallel and their result
+        /// is not awaited.
         /// </summary>
         Task LoadRecipesByCatAsync()
         {
@@ -1264,6 +1285,7 @@ namespace Caldeno.ViewModels
             // call.
             if (_loadingRecipes)
             {
+                _tcs.TrySetResult(false);
                 return _tcs.Task;
             }
 
