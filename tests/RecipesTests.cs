@@ -134,6 +134,25 @@ namespace Caldeno.Tests
         }
 
         [Fact]
+        public async Task Categories_that_come_after_30_seconds_still_fill_the_catalogue()
+        {
+            await EnterAsGuestAsync();
+            Api.SlowPath = "/api/coleccion_de_categorias";
+            Api.SlowFor = TimeSpan.FromSeconds(31);
+            try
+            {
+                await TapTabAsync(AppResources.TabIdRecipes);
+                await WaitFor(() => CurrentPage is RecipesPage);
+                var vm = await UI(() => (RecipesViewModel)CurrentPage.BindingContext);
+                await WaitFor(() => vm.RecipesLisStatus == ListStatus.HasItems && vm.CatsLisStatus == ListStatus.HasItems, 40000);
+            }
+            finally
+            {
+                Api.SlowPath = null;
+            }
+        }
+
+        [Fact]
         public async Task A_tip_under_the_catalogue_opens_its_details()
         {
             await EnterAsGuestAsync();

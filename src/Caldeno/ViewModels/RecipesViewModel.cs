@@ -1047,9 +1047,7 @@ namespace Caldeno.ViewModels
                                                LoadRecipes();
                                            });
                                        }
-                                   },
-                        new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(30)).Token
-                               );
+                                   });
                         }
                         else
                         {
