@@ -125,6 +125,16 @@ namespace Caldeno.Tests
                 await UI(() => vm.LoadMoreCommand.Execute(null));
                 await WaitFor(() => vm.RemainingItemsThreshold == -1 && !vm.ShowLoadingMore);
                 Assert.Equal(21, await UI(() => vm.Recipes.Count));
+
+                // A brand tapped on home then opens that brand's first page, with paging on again.
+                // The list's header, with the chosen category's text, where the platform puts it.
+                await UI(() => ((View)Find<CollectionView>(CurrentPage).Header).Parent = Find<CollectionView>(CurrentPage));
+                await TapTabAsync(AppResources.TabIdHome);
+                await WaitFor(() => CurrentPage is HomePage page && ((HomeViewModel)page.BindingContext).Brands.Any(b => b.Url == "dona-clara"));
+                await TapCardAsync(await UI(() => ((HomeViewModel)CurrentPage.BindingContext).Brands.First(b => b.Url == "dona-clara")), "brandsList");
+                await WaitFor(() => CurrentPage is RecipesPage && vm.RecipesLisStatus == ListStatus.HasItems && vm.SelectedCatText == "MARCAS / Doña Clara");
+                Assert.Equal(new[] { "Pollo al pesto", "Pasta al pesto", "Flan napolitano", "Pescado a la veracruzana" }, await UI(() => Names(vm.Recipes)));
+                Assert.Equal(1, await UI(() => vm.RemainingItemsThreshold));
             }
             finally
             {

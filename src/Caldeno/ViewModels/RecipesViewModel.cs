@@ -1155,8 +1155,11 @@ namespace Caldeno.ViewModels
         /// </summary>
         void LoadRecipes()
         {
+            // Paging restarts, as either list is loaded from page 1.
+            _currentPage = 1;
             Device.BeginInvokeOnMainThread(() =>
             {
+                RemainingItemsThreshold = 1;
                 OnPropertyChanged(nameof(SelectedCatText));
             });
 
